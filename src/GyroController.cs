@@ -12,8 +12,7 @@ public class GyroController : MonoBehaviour
 
     private void Update()
     {
-        //陀螺仪右手坐标转到Unity左手坐标
-        Quaternion q = Input.gyro.attitude;
-        transform.localRotation = Quaternion.Euler(90, 0, 0) * new Quaternion(q.x, q.y, -q.z, -q.w);
+        //设备姿态即摄像机的朝向
+        transform.localRotation = Input.gyro.attitude;
     }
 }
