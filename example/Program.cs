@@ -55,6 +55,7 @@ public static class Program
             case "key": Host.Key(Enum.Parse<KeyCode>(arg, true)); Host.Step(); break;
             case "call": Call(arg); break;
             case "hud": Hud(); break;
+            case "track": foreach (var t in Host.Objects.SelectMany(g => g.GetComponents<Vuforia.TrackableBehaviour>())) t.OnTrackerUpdate(Vuforia.TrackableBehaviour.Status.TRACKED); Host.Step(); break;
             default: Console.WriteLine("unknown command: " + line); break;
         }
     }
