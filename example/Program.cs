@@ -17,6 +17,8 @@ public static class Program
     {
         ["loader"] = LoaderScenes.Loader,
         ["preview"] = LoaderScenes.Preview,
+        ["menu"] = MenuScene.Menu,
+        ["upgrade"] = MenuScene.Upgrade,
     };
 
     static int Main(string[] args)
