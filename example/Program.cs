@@ -19,6 +19,8 @@ public static class Program
         ["preview"] = LoaderScenes.Preview,
         ["menu"] = MenuScene.Menu,
         ["upgrade"] = MenuScene.Upgrade,
+        ["space"] = SpaceScene.Space,
+        ["fish"] = SpaceScene.Fish,
     };
 
     static int Main(string[] args)

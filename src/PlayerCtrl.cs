@@ -128,7 +128,7 @@ public class PlayerCtrl : MonoBehaviour
         {
             float remainTime = gameTimeLimit - TkswzSceneCtrl.Instance.GameTime;
             remainTime = remainTime < 0 ? 0 : remainTime;
-            currHP -= (int)(((m_PrevTimeRemain - remainTime) / gameTimeLimit) * maxHP);
+            currHP -= (int)(m_PrevTimeRemain / gameTimeLimit * maxHP) - (int)(remainTime / gameTimeLimit * maxHP);
             //刷新剩余时间
             m_PrevTimeRemain = remainTime;
 
