@@ -85,7 +85,7 @@ public static class Program
         var method = target?.GetType().GetMethod(tm[1]);
         if (method == null) { Console.WriteLine("no button for " + w[0]); return; }
         var ps = method.GetParameters();
-        object[] values = ps.Length == 0 ? null : new[] { Convert.ChangeType(w.Length > 1 ? w[1] : null, ps[0].ParameterType, CultureInfo.InvariantCulture) };
+        object[] values = ps.Length == 0 ? null : new[] { w.Length == 1 && ps[0].HasDefaultValue ? ps[0].DefaultValue : Convert.ChangeType(w.Length > 1 ? w[1] : null, ps[0].ParameterType, CultureInfo.InvariantCulture) };
         try { method.Invoke(target, values); }
         catch (System.Reflection.TargetInvocationException e) { Debug.Log(e.InnerException); }
         Host.Step();

@@ -133,15 +133,11 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
         if (isShoot)
         {
 
-            if (Time.time > nextAttackTime)
+            if (Time.time > nextAttackTime && (gun_type != GUN_TYPE.smallgun || isResetSmallGun))
             {
                 nextAttackTime = Time.time + attackTimeInterval;
                 if(gun_type == GUN_TYPE.smallgun)
                 {
-                    if (!isResetSmallGun)
-                    {
-                        return;
-                    }
                     smallGunShootedCount++;
                     
                     if(smallGunShootedCount >= 3)
