@@ -17,6 +17,7 @@ public static class Program
     {
         ["loader"] = LoaderScenes.Loader,
         ["preview"] = LoaderScenes.Preview,
+        ["dino"] = DinoScene.Build,
         ["menu"] = MenuScene.Menu,
         ["upgrade"] = MenuScene.Upgrade,
     };

@@ -96,6 +96,7 @@ public class UISceneCommonView : MonoBehaviour
     public void KilledCount_SetGoalKillCount(int goal)
     {
         goalKillCount = goal;
+        killedCount = 0; // 新目标从 0 开始计
         killedLabel.text = killedCount + "/" + goalKillCount;
     }
 
