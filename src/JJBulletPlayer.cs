@@ -17,15 +17,10 @@ public class JJBulletPlayer : MonoBehaviour
     {
         if (!isFly)
             return;
-        Vector3 d = target - transform.position;
-        float step = speed * Time.deltaTime;
-        if (d.magnitude > step)
-        {
-            transform.position += d.normalized * step;
+        transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
+        if (transform.position != target)
             return;
-        }
         //到达目标点
-        transform.position = target;
         isFly = false;
         foreach (Collider col in Physics.OverlapSphere(target, 0.1f))
         {

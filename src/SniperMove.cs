@@ -28,14 +28,9 @@ public class SniperMove : MonoBehaviour
         }
         if (!isMoving)
             return;
-        Vector3 d = points[_Length].position - transform.position;
-        float step = speed * Time.deltaTime;
-        if (d.magnitude > step)
-        {
-            transform.position += d.normalized * step;
+        transform.position = Vector3.MoveTowards(transform.position, points[_Length].position, speed * Time.deltaTime);
+        if (transform.position != points[_Length].position)
             return;
-        }
-        transform.position = points[_Length].position;
         isMoving = false;
         _Length++;
         //到站，刷新敌人
