@@ -17,6 +17,8 @@ public static class Program
     {
         ["loader"] = LoaderScenes.Loader,
         ["preview"] = LoaderScenes.Preview,
+        ["menu"] = MenuScene.Menu,
+        ["upgrade"] = MenuScene.Upgrade,
     };
 
     static int Main(string[] args)
@@ -55,6 +57,7 @@ public static class Program
             case "key": Host.Key(Enum.Parse<KeyCode>(arg, true)); Host.Step(); break;
             case "call": Call(arg); break;
             case "hud": Hud(); break;
+            case "track": foreach (var t in Host.Objects.SelectMany(g => g.GetComponents<Vuforia.TrackableBehaviour>())) t.OnTrackerUpdate(Vuforia.TrackableBehaviour.Status.TRACKED); Host.Step(); break;
             default: Console.WriteLine("unknown command: " + line); break;
         }
     }
