@@ -19,6 +19,8 @@ public static class Program
         ["preview"] = LoaderScenes.Preview,
         ["menu"] = MenuScene.Menu,
         ["upgrade"] = MenuScene.Upgrade,
+        ["sniper"] = SniperScene.Sniper,
+        ["wow"] = SniperScene.Wow,
     };
 
     static int Main(string[] args)
