@@ -20,6 +20,8 @@ public static class Program
         ["dino"] = DinoScene.Build,
         ["menu"] = MenuScene.Menu,
         ["upgrade"] = MenuScene.Upgrade,
+        ["sniper"] = SniperScene.Sniper,
+        ["wow"] = SniperScene.Wow,
     };
 
     static int Main(string[] args)
