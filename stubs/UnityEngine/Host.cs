@@ -160,6 +160,8 @@ namespace UnityEngine
             foreach (GameObject g in all) foreach (Component c in g.components) c.destroyed = true;
             all.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear(); touching.Clear();
             loading = null;
+            Time.time = Time.frameCount = 0;
+            Input.held = new bool[3]; Input.pending = new bool?[3]; Input.pendingKeys.Clear(); Gyro = Quaternion.identity;
             building = true;
             try { build(); }
             finally { building = false; }
@@ -181,7 +183,7 @@ namespace UnityEngine
         static void Frame()
         {
             Time.frameCount++;
-            Time.time += FrameTime;
+            Time.time = Time.frameCount * FrameTime;
             Input.BeginFrame();
             var behaviours = Live<MonoBehaviour>().Where(b => b.awoken).ToList();
             foreach (MonoBehaviour b in behaviours)
