@@ -16,7 +16,6 @@ public static class SpaceScene
         bool fish = type == Scene_TYPE.fish;
         Common c = Common.Build();
         Program.AimByGyro = true;
-        Host.Gyro = Quaternion.identity;
         Transform cam = c.main.transform;
         cam.parent.gameObject.AddComponent<GyroController>();
         c.main.clearFlags = CameraClearFlags.Depth;
@@ -27,7 +26,7 @@ public static class SpaceScene
         // 场景控制：敌机或鱼、出生点、天空盒、黑洞
         var sc = new GameObject("SceneCtrl").AddComponent<TkswzSceneCtrl>();
         sc.scene_type = type;
-        Set(sc, "npcPrefabs", fish ? new[] { Npc("Fish", 60, 0, 5), Npc("Shark", 120, 0, 3) }
+        Set(sc, "npcPrefabs", fish ? new[] { Npc("Fish", 60, 0, 5), Npc("Shark", 200, 0, 3) }
             : new[] { Npc("Fighter", 100, 10, 8), Npc("Bomber", 150, 15, 5) });
         Set(sc, "bronpos", new[] { new Vector3(-20, 4, 40), new Vector3(0, 8, 45), new Vector3(20, 4, 40), new Vector3(0, -4, 35) }
             .Select((p, i) => { var t = new GameObject("Born" + i).transform; t.position = p; return t; }).ToArray());
