@@ -255,16 +255,10 @@ public class DefensiveTowerGameManager : MonoBehaviour
 
 			{
 
-				CancelInvoke();
+				CancelInvoke("JustCreat");
 
 				_monsterDegree = 0;
 
-			}
-
-			if (_monsterDegree == 20 && MonsterClone.Count <= 0)
-			{
-				UISceneCommonView.m_UISceneCommonView.LevelOverView_Show(true, score);
-				IsOver = true;
 			}
 		}
 
@@ -437,6 +431,13 @@ public class DefensiveTowerGameManager : MonoBehaviour
             }
             if (WaveAdd)
             {
+                //第二十波清完才胜利
+                if (WaveNum > 20)
+                {
+                    UISceneCommonView.m_UISceneCommonView.LevelOverView_Show(true, score);
+                    IsOver = true;
+                    return;
+                }
                 CheckPoint.text = "第  " + Number[WaveNum] + "  波";
                 InterludeDelay += Time.deltaTime;
                 if (InterludeDelay > 3)
