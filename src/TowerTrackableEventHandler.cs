@@ -4,7 +4,7 @@ using Vuforia;
 //识别图找到后开始塔防游戏
 public class TowerTrackableEventHandler : MonoBehaviour, ITrackableEventHandler
 {
-    void Start()
+    void Awake()
     {
         GetComponent<TrackableBehaviour>().RegisterTrackableEventHandler(this);
     }
