@@ -19,6 +19,7 @@ public static class Program
         ["preview"] = LoaderScenes.Preview,
         ["menu"] = MenuScene.Menu,
         ["upgrade"] = MenuScene.Upgrade,
+        ["tower"] = TowerScene.Build,
     };
 
     static int Main(string[] args)
