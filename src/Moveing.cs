@@ -101,7 +101,7 @@ public class Moveing : MonoBehaviour
 			DefensiveTowerGameManager.us.RemoveTargetFormTaList(gameObject);
 			DefensiveTowerGameManager.us.MonsterClone.Remove(gameObject);
 
-			if (DefensiveTowerGameManager.us.MonsterClone.Count <= 0)
+			if (id != 4 && DefensiveTowerGameManager.us.MonsterClone.Count <= 0) //Boss 不在 MonsterClone 中，死了不算清完一波
 			{
 				DefensiveTowerGameManager.us.WaveNum++;
 				DefensiveTowerGameManager.us.WaveAdd = true;

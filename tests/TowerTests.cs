@@ -191,8 +191,11 @@ public class TowerTests
         Assert.False(m.WaveAdd);
         wave[3].SetMonsterHP(-5);
         Host.Step();
-        Assert.Equal(2, m.WaveNum);
         Assert.True(m.WaveAdd);
+        Assert.Equal(2, m.WaveNum);
+        Put(m.BossMonster[0], new Vector3(0, 0, 30), 0);
+        Host.Step(2);
+        Assert.Equal(2, m.WaveNum);
     }
 
     [Theory]
