@@ -130,7 +130,7 @@ public class MsCreatMonster : MonoBehaviour {
 
     void Start()
     {
-        // MsManager assigns msManager in its own Start, so that Start must run before this one.
+        // MsManager assigns msManager in its Awake, which runs before any Start.
         MsManager.msManager.OnDie += OnPlayerDie;
         MS_GuideCtrl.Instance.StartGuide(OnGuideComplete);
     }

@@ -74,6 +74,8 @@ public class MsManager : MonoBehaviour {
     private System.Action onReach;
     void Awake()
     {
+        // Assigned in Awake, so other scripts may read msManager from their Start on.
+        msManager = this;
         // The agent sits on the parent, so this object must be a child of the moving rig.
         navMeshAgent = transform.parent.GetComponent<UnityEngine.AI.NavMeshAgent>();
     }
@@ -81,9 +83,6 @@ public class MsManager : MonoBehaviour {
     void Start () {
         lr = GetComponent<LineRenderer>();	
         Application.targetFrameRate = 30;
-        // Assigned in Start rather than Awake, so other scripts must not read msManager in their
-        // own Awake.
-        msManager = this;
         // hpDemage3 is optional. The other three overlays must exist, or GetComponent is called on
         // null and throws.
         if(GameObject.Find("hpDemage3")){
