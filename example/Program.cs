@@ -19,6 +19,8 @@ public static class Program
         ["preview"] = LoaderScenes.Preview,
         ["menu"] = MenuScene.Menu,
         ["upgrade"] = MenuScene.Upgrade,
+        ["ms"] = MsScene.Ms,
+        ["ss"] = MsScene.Ss,
     };
 
     static int Main(string[] args)
