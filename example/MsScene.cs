@@ -18,14 +18,17 @@ public static class MsScene
         int zones = ms ? 3 : 5;
         Box("Ground", null, new Vector3(0, -0.5f, 150), new Vector3(200, 1, 400), "gound", 0);
 
-        // 玩家：父物体带寻路，MsManager 在 ARCamera 上，主摄像机在其下
+        // 关卡在玩家之前建好，它的 Start 先于 MsManager 的 Start 运行
+        MsCreatMonster cm = Common.Add<MsCreatMonster>("MsCreatMonster", null);
+        cm.sceneType = type;
+
+        // 玩家：父物体带寻路，子物体上是 MsManager，主摄像机在其下
         var rig = new GameObject("Player");
         rig.AddComponent<NavMeshAgent>().speed = 10;
-        Transform ar = c.main.transform.parent, cam = c.main.transform;
-        ar.SetParent(rig.transform, false);
-        ar.localPosition = new Vector3(0, 1.5f, 0);
-        ar.gameObject.AddComponent<LineRenderer>().enabled = false;
-        MsManager m = ar.gameObject.AddComponent<MsManager>();
+        Transform me = Child("MsManager", rig.transform, new Vector3(0, 1.5f, 0)), cam = c.main.transform;
+        c.main.transform.parent.SetParent(me, false);
+        me.gameObject.AddComponent<LineRenderer>().enabled = false;
+        MsManager m = me.gameObject.AddComponent<MsManager>();
         m.CrossPoint = Child("CrossPoint", cam, new Vector3(0, 0, 10));
         m.myUIPoint = Common.Add<UISprite>("myUIPoint", c.uiRoot).transform;
         m.layerList = 1;
@@ -70,8 +73,6 @@ public static class MsScene
         fireOne.fire = Child("Flame", sw, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
 
         // 关卡：区域 0 在原点，之后每 60 米一个区域，各有 3 个出生点
-        MsCreatMonster cm = Common.Add<MsCreatMonster>("MsCreatMonster", null);
-        cm.sceneType = type;
         cm.monsterPrefList = new[] { near, far, fireOne };
         var moves = new Transform[zones - 1];
         for (int z = 0; z < zones; z++)
