@@ -20,7 +20,6 @@ public class MsTests
     static void Play(Action scene, bool tap = true)
     {
         UnityEngine.Random.InitState(1);
-        Host.Mouse(0, false);
         Host.Load(scene);
         if (!tap) return;
         Host.Step();
@@ -128,6 +127,7 @@ public class MsTests
         Assert.Empty(All());
         Host.Run(5);
         Assert.Equal(60, Z, 3);
+        Assert.Equal("0/20", Kills);
         Assert.NotEmpty(All());
         Assert.All(All(), x => Assert.True(x.transform.position.z > 60));
         KillUntil(() => Hud.levelOverView.activeSelf);
