@@ -98,8 +98,9 @@ public static class MsScene
         Common.PrintHud();
         MsManager p = MsManager.msManager;
         Console.WriteLine("guide " + (c.guide.guidePanel.activeSelf ? "on" : "off") + " | HP " + p.curHP + "/" + p.maxHP
-            + " | ammo " + p.firstAmmo_cur + " | gun " + p.gun_type + " | gun hits " + c.bluetooth.link.Received.Count
-            + " | player z " + rig.position.z.ToString("0"));
+            + " | ammo " + p.firstAmmo_cur + " | sound " + c.audio.myAudio.lastPlayed?.name + " | gun " + p.gun_type + " | gun hits " + c.bluetooth.link.Received.Count
+            + " | player z " + rig.position.z.ToString("0") + " | flash "
+            + string.Join(" ", Host.Objects.SelectMany(g => g.GetComponents<TweenAlpha>()).Where(t => t.enabled).Select(t => t.name)));
         Console.WriteLine("monsters: " + string.Join(", ", Host.Objects.Select(g => g.GetComponent<MsMonster>()).Where(x => x != null)
             .Select(x => x.name.Replace("(Clone)", "") + " " + (x.GetComponent<Animator>().StateName ?? "-") + " "
             + Vector3.Distance(x.transform.position, rig.position).ToString("0"))));
