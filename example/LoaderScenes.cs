@@ -5,7 +5,7 @@ public static class LoaderScenes
 {
     public static void Loader()
     {
-        Host.Register(1, () => new GameObject("Scene 1"));
+        Host.Register(1, MsScene.Ms);
         new GameObject("Loader", typeof(SYLANIX_Test));
     }
 

@@ -9,7 +9,7 @@ public static class MenuScene
 
     static void Build(int typeID)
     {
-        Host.Register(1, () => new GameObject("Scene 1"));
+        Host.Register(1, MsScene.Ms);
         Transform root = Common.UI(out _, out _);
         ARManager m = Common.Add<ARManager>("ARManager", null);
         m.gameObject.AddComponent<AudioSource>();

@@ -27,7 +27,7 @@ public class EngineTests
         });
         Assert.Contains("FormatException", log);
         Assert.Equal(1, log.Split("Loaded scene 1").Length - 1);
-        Assert.NotNull(GameObject.Find("Scene 1"));
+        Assert.NotNull(GameObject.Find("mine"));
     }
 
     [Fact]

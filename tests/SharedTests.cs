@@ -15,7 +15,7 @@ public class SharedTests
         Host.Step(3);
         Assert.Equal(0.5f, m.us.value, 3);
         Host.Run(1);
-        Assert.NotNull(GameObject.Find("Scene 1"));
+        Assert.NotNull(GameObject.Find("mine"));
         Assert.True(m == null);
     }
 
@@ -41,7 +41,7 @@ public class SharedTests
         Assert.False(m.uplevel_ui1.activeSelf);
         Assert.True(m.us.value > 0);
         Host.Run(1);
-        Assert.NotNull(GameObject.Find("Scene 1"));
+        Assert.NotNull(GameObject.Find("mine"));
     }
 
     [Fact]
