@@ -22,8 +22,11 @@ public static class Program
         ["upgrade"] = MenuScene.Upgrade,
         ["space"] = SpaceScene.Space,
         ["fish"] = SpaceScene.Fish,
+        ["ms"] = MsScene.Ms,
+        ["ss"] = MsScene.Ss,
         ["sniper"] = SniperScene.Sniper,
         ["wow"] = SniperScene.Wow,
+        ["tower"] = TowerScene.Build,
     };
 
     static int Main(string[] args)
