@@ -3,8 +3,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SpaceTests
+public class SpaceTests : System.IDisposable
 {
+    public void Dispose() => Program.AimByGyro = false;
+
     static PlayerCtrl Start(bool fish)
     {
         Random.InitState(3);
