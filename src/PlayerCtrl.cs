@@ -127,7 +127,6 @@ public class PlayerCtrl : MonoBehaviour
         if ((TkswzSceneCtrl.Instance.scene_type == Scene_TYPE.fish) && Time.time > nextCountDownTime)
         {
             float remainTime = gameTimeLimit - TkswzSceneCtrl.Instance.GameTime;
-            remainTime = remainTime < 0 ? 0 : remainTime;
             currHP -= (int)(m_PrevTimeRemain / gameTimeLimit * maxHP) - (int)(remainTime / gameTimeLimit * maxHP);
             //刷新剩余时间
             m_PrevTimeRemain = remainTime;

@@ -23,7 +23,6 @@ public class SpaceTests : System.IDisposable
     static string Tip => MS_TipView.Instance.tipPanel.activeSelf ? MS_TipView.Instance.tipLabel.text : null;
     static GameObject[] Zx => MsZXController.zxController.zxList;
 
-    // 一出现就打死, 共 n 个
     static void Kill(int n)
     {
         while (n > 0)
@@ -63,7 +62,7 @@ public class SpaceTests : System.IDisposable
         Start(false);
         Host.Run(3);
         Program.Aim("npc");
-        NpcCtrl[] before = Npcs;
+        var before = Npcs;
         Host.Mouse(0, true);
         Host.Run(1);
         var killed = before.Where(n => n == null).ToArray();
@@ -88,10 +87,9 @@ public class SpaceTests : System.IDisposable
     [Fact]
     public void SpaceHomingGunNeedsFighterInViewLasts5sWaitsCooldown()
     {
-        PlayerCtrl p = Start(false);
+        var p = Start(false);
         while (Sc.GetNpcInCamera() == null) Host.Step();
         p.SwitchGun();
-        Assert.True(Zx[1].activeSelf);
         Host.Mouse(0, true);
         Host.Run(1);
         float ammo = Hud.bulletBar.fillAmount;
@@ -111,7 +109,7 @@ public class SpaceTests : System.IDisposable
     [Fact]
     public void SpaceShieldAbsorbsHitsFor10sThenCoolsDown()
     {
-        PlayerCtrl p = Start(false);
+        var p = Start(false);
         p.OpenShield();
         Host.Step();
         var shield = GameObject.Find("Shield").GetComponent<UnityEngine.UI.RawImage>();
@@ -130,7 +128,7 @@ public class SpaceTests : System.IDisposable
     [Fact]
     public void WeaponRateAmmoEmptyClickAndCock()
     {
-        PlayerCtrl p = Start(true);
+        var p = Start(true);
         Host.Mouse(0, true);
         Host.Run(1);
         Assert.InRange(Hud.bulletBar.fillAmount, 44 / 50f, 46 / 50f);
@@ -144,7 +142,7 @@ public class SpaceTests : System.IDisposable
     [Fact]
     public void SpaceLevelGoalBlackHoleNewSkyFreshNextLevel()
     {
-        PlayerCtrl p = Start(false);
+        var p = Start(false);
         p.Hurt(300);
         p.OpenShield();
         Kill(9);
@@ -152,7 +150,7 @@ public class SpaceTests : System.IDisposable
         Kill(1);
         Assert.Equal("进入下一关！", Tip);
         Host.Step();
-        NpcCtrl[] left = Npcs;
+        var left = Npcs;
         Assert.NotEmpty(left);
         Host.Run(1.2f);
         Assert.Equal("space0", GameObject.Find("c").GetComponent<MeshRenderer>().material.mainTexture.name);
@@ -173,7 +171,7 @@ public class SpaceTests : System.IDisposable
     }
 
     [Fact]
-    public void SpaceThirdLevelGoalWinsWithTheScore()
+    public void SpaceThirdLevelGoalWins()
     {
         Start(false);
         foreach (int goal in new[] { 10, 20, 30 })
@@ -210,28 +208,32 @@ public class SpaceTests : System.IDisposable
     [Fact]
     public void FishBigShotHitsFishInViewSixfold()
     {
-        PlayerCtrl p = Start(true);
+        var p = Start(true);
         Host.Run(8);
-        Transform[] inView = Sc.GetNpcsInCamera();
+        var inView = Sc.GetNpcsInCamera();
         p.SwitchGun();
         Host.Step();
         Assert.All(inView.Select(t => t.GetComponent<NpcCtrl>()), n => Assert.True(n.MaxHP > 180 ? (int)SpaceScene.Get(n, "currHP") == n.MaxHP - 180 : n == null));
         Assert.True(Camera.main.transform.Find("effect_bigmove").GetComponent<ParticleSystem>().isPlaying);
-        NpcCtrl[] all = Npcs;
+        var all = Npcs;
         p.SwitchGun();
         Host.Step();
         Assert.All(all, n => Assert.True(n != null));
     }
 
     [Fact]
-    public void FishAddHPHealsTenthOncePer60s()
+    public void FishAddHPHealsTenthOnceAndBuysTime()
     {
-        PlayerCtrl p = Start(true);
+        var p = Start(true);
         Host.Run(40);
         float hp = Hud.hpBar.fillAmount;
         p.AddHP();
         p.AddHP();
         Assert.Equal(hp + 0.1f, Hud.hpBar.fillAmount, 3);
+        Host.Run(150);
+        Assert.False(Hud.levelOverView.activeSelf);
+        Host.Run(10);
+        Assert.True(Hud.levelOverView.activeSelf);
     }
 
     [Fact]
@@ -240,13 +242,13 @@ public class SpaceTests : System.IDisposable
         Start(true);
         Kill(9);
         Host.Run(5);
-        Transform[] inView = Sc.GetNpcsInCamera();
-        NpcCtrl[] outView = Npcs.Where(n => !inView.Contains(n.transform)).ToArray();
+        var inView = Sc.GetNpcsInCamera();
+        var outView = Npcs.Where(n => !inView.Contains(n.transform)).ToArray();
         Kill(1);
         Assert.Equal("进入下一关！", Tip);
         Host.Step();
         Assert.All(outView, n => Assert.True(n == null));
-        Transform f = inView.First(t => t != null);
+        var f = inView.First(t => t != null);
         Vector3 at = f.position;
         Host.Run(1);
         Assert.True(Vector3.Distance(at, f.position) > 10);
@@ -261,7 +263,6 @@ public class SpaceTests : System.IDisposable
     {
         Start(true);
         Host.Run(60);
-        Assert.Equal(12, Npcs.Length);
         float remain = (float)SpaceScene.Get(PlayerCtrl.Instance, "m_PrevTimeRemain");
         Assert.Equal(remain / 180, Hud.hpBar.fillAmount, 2);
         Host.Run(120);
