@@ -17,16 +17,12 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string method, object value = null) =>
             StartCoroutine((IEnumerator)Host.Call(this, method, value));
         public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
-        public void StopCoroutine(IEnumerator routine) => Host.coroutines.Where(c => c.routine == routine).ToList().ForEach(c => c.done = true);
-        public void StopCoroutine(string method) => Host.coroutines.Where(c => c.owner == this && c.method == method).ToList().ForEach(c => c.done = true);
-        public void StopAllCoroutines() => Host.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.done = true);
 
         public void Invoke(string method, float time) => Host.invokes.Add(new Host.Invocation { owner = this, method = method, at = Time.time + time, repeat = -1 });
         public void InvokeRepeating(string method, float time, float rate) =>
             Host.invokes.Add(new Host.Invocation { owner = this, method = method, at = Time.time + time, repeat = rate });
         public void CancelInvoke() => Host.invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string method) => Host.invokes.RemoveAll(i => i.owner == this && i.method == method);
-        public bool IsInvoking(string method) => Host.invokes.Any(i => i.owner == this && i.method == method);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -37,13 +33,10 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public class WaitForEndOfFrame : YieldInstruction { }
     public class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator routine;
-        internal string method;
         internal bool done;
         internal float waitUntil;
         internal Func<bool> waitFor;
@@ -59,10 +52,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time, deltaTime = Host.FrameTime, fixedDeltaTime = Host.FrameTime, timeScale = 1;
+        public static float time, deltaTime = Host.FrameTime;
         public static int frameCount;
-        public static float realtimeSinceStartup => time;
-        public static float unscaledDeltaTime => deltaTime;
     }
 
     public class Gyroscope
@@ -77,10 +68,8 @@ namespace UnityEngine
         internal static bool[] held = new bool[3], down = new bool[3], up = new bool[3];
         internal static bool?[] pending = new bool?[3];
         public static Gyroscope gyro = new Gyroscope();
-        public static Vector3 mousePosition => new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         public static bool GetKey(KeyCode k) => keys.Contains(k);
         public static bool GetKeyDown(KeyCode k) => keys.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => false;
         public static bool GetMouseButton(int b) => held[b];
         public static bool GetMouseButtonDown(int b) => down[b];
         public static bool GetMouseButtonUp(int b) => up[b];
@@ -108,8 +97,6 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate;
-        public static bool isPlaying => true;
-        public static void Quit() => Debug.Log("Application.Quit");
     }
 
     public static class PlayerPrefs
@@ -117,16 +104,12 @@ namespace UnityEngine
         internal static Dictionary<string, object> values = new Dictionary<string, object>();
         public static void SetInt(string key, int v) => values[key] = v;
         public static int GetInt(string key, int def = 0) => values.TryGetValue(key, out object v) ? (int)v : def;
-        public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void Save() { }
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogException(Exception e) => Console.WriteLine(e);
     }
 
     interface ITick { void Tick(); }
@@ -292,7 +275,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, routine = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Resume(c);

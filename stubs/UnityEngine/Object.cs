@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t) { if (obj) Host.QueueDestroy(obj, Time.time + t); }
-        public static void DontDestroyOnLoad(Object obj) { }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Host.Clone(original, parent);
@@ -46,8 +45,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => Host.Objects.SelectMany(g => g.components).OfType<T>().FirstOrDefault();
     }
-
-    public enum PrimitiveType { Cube }
 
     public class GameObject : Object
     {
@@ -99,34 +96,20 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
 
         public void SendMessage(string method, object value = null) => Host.Send(this, method, value, true);
-        public void SendMessage(string method, object value, SendMessageOptions o) => Host.Send(this, method, value, o == SendMessageOptions.RequireReceiver);
 
         public static GameObject Find(string name)
         {
             string n = name.Contains('/') ? name.Substring(name.LastIndexOf('/') + 1) : name;
             return Host.Objects.FirstOrDefault(g => g.name == n && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Host.Objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-
-        public static GameObject CreatePrimitive(PrimitiveType t)
-        {
-            var g = new GameObject("Cube");
-            g.AddComponent<BoxCollider>();
-            g.AddComponent<MeshRenderer>();
-            return g;
-        }
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -148,7 +131,6 @@ namespace UnityEngine
     {
         bool _enabled = true;
         public bool enabled { get => _enabled; set { _enabled = value; } }
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public enum Space { World, Self }
@@ -162,7 +144,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
-        public Transform root => _parent == null ? this : _parent.root;
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
@@ -192,7 +173,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
@@ -206,23 +186,9 @@ namespace UnityEngine
             Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition);
             return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 v, Space s = Space.Self) => position += s == Space.Self ? rotation * v : v;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler, Space s = Space.Self)
-        {
-            if (s == Space.Self) localRotation = localRotation * Quaternion.Euler(euler);
-            else rotation = Quaternion.Euler(euler) * rotation;
-        }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
         public void LookAt(Transform t) => LookAt(t.position);
         public void LookAt(Vector3 p) { if (p != position) rotation = Quaternion.LookRotation(p - position); }
 
@@ -236,8 +202,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public bool IsChildOf(Transform p) => this == p || (_parent != null && _parent.IsChildOf(p));
 
         internal IEnumerable<Transform> SelfAndBelow(bool includeInactive)
         {
@@ -262,8 +226,4 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     }
 
     public class BoxCollider : Collider
@@ -151,8 +150,6 @@ namespace UnityEngine
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
 
-    public enum ForceMode { Force, Impulse, VelocityChange }
-
     public class Rigidbody : Component, ITick
     {
         public Vector3 velocity;
@@ -160,8 +157,7 @@ namespace UnityEngine
         public bool isKinematic, useGravity = true;
         public RigidbodyConstraints constraints;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
-            velocity += mode == ForceMode.Force ? force / mass * Time.deltaTime : mode == ForceMode.Impulse ? force / mass : force;
+        public void AddForce(Vector3 force) => velocity += force / mass * Time.deltaTime;
 
         public void AddExplosionForce(float force, Vector3 position, float radius)
         {
@@ -186,12 +182,10 @@ namespace UnityEngine.AI
 {
     public class NavMeshAgent : Behaviour, ITick
     {
-        public float speed = 3.5f, stoppingDistance, angularSpeed = 120, acceleration = 8;
-        public bool isStopped, updateRotation = true;
-        public Vector3 velocity { get; private set; }
+        public float speed = 3.5f, stoppingDistance;
+                public Vector3 velocity { get; private set; }
         public bool hasPath { get; private set; }
         public bool pathPending => false;
-        public Vector3 destination { get => target; set => SetDestination(value); }
         public float remainingDistance => hasPath ? Vector3.Distance(transform.position, target) : 0;
         Vector3 target;
 
@@ -206,12 +200,11 @@ namespace UnityEngine.AI
             hasPath = true;
             return true;
         }
-        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
 
         void ITick.Tick()
         {
             velocity = Vector3.zero;
-            if (!hasPath || isStopped) return;
+            if (!hasPath) return;
             Vector3 d = target - transform.position;
             if (d.magnitude <= stoppingDistance || d.magnitude < 1e-3f)
             {
@@ -222,7 +215,7 @@ namespace UnityEngine.AI
             velocity = step / Time.deltaTime;
             transform.position += step;
             Vector3 flat = new Vector3(d.x, 0, d.z);
-            if (updateRotation && flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
+            if (flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
         }
     }
 

@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60, orthographicSize = 5, nearClipPlane = 0.3f, farClipPlane = 1000;
+        public float fieldOfView = 60, orthographicSize = 5, nearClipPlane = 0.3f;
         public bool orthographic;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
@@ -104,7 +104,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop, isPlaying;
-        public float volume = 1;
         public AudioClip lastPlayed;
         public void Play() { isPlaying = true; lastPlayed = clip; }
         public void Stop() => isPlaying = false;
@@ -151,7 +150,6 @@ namespace UnityEngine
         }
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetTrigger(string name) => Begin(name);
-        public void ResetTrigger(string name) { }
 
         void Begin(string param)
         {
