@@ -17,6 +17,7 @@ public class Common
     public static Common Build()
     {
         var c = new Common();
+        Program.AimByGyro = false;
         c.uiRoot = UI(out c.main, out c.ui);
         Transform r = c.uiRoot;
         c.hud = Add<UISceneCommonView>("HUD", r);

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class Program
 {
-    /// <summary>Set by a scene that aims by the gyro: `aim` turns the gyro instead of the main camera.</summary>
+    /// <summary>Set by a scene that aims by the gyro (Common.Build clears it): `aim` turns the gyro instead of the main camera.</summary>
     public static bool AimByGyro;
 
     /// <summary>What `hud` prints; the game scenes point it at the HUD.</summary>
@@ -45,7 +45,6 @@ public static class Program
 
     public static void Load(string scene)
     {
-        AimByGyro = false;
         Hud = PrintAnimators;
         Host.Load(Scenes[scene]);
     }

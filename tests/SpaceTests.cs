@@ -3,10 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SpaceTests : System.IDisposable
+public class SpaceTests
 {
-    public void Dispose() => Program.AimByGyro = false;
-
     static PlayerCtrl Start(bool fish)
     {
         Random.InitState(3);
