@@ -1,6 +1,7 @@
 // Common.Build(): cameras ("ARCamera"/"Camera" tagged MainCamera, "UI Root"/"uCamera"), HUD, audio (32 clips), guide, tip, crosshairs, Bluetooth, hpDemage..hpDemage3; sets `hud`.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public class Common
@@ -82,6 +83,16 @@ public class Common
         g.SetActive(active);
         return g.AddComponent<T>();
     }
+
+    // A private serialized field, filled as the engine fills it from the scene file.
+    public static void Set(object o, string field, object v) => Field(o, field).SetValue(o, v);
+    public static object Get(object o, string field) => Field(o, field).GetValue(o);
+    static FieldInfo Field(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+
+    public static Texture2D[] Tex(string name, int n) => Enumerable.Range(0, n).Select(i => new Texture2D(64, 64) { name = name + i }).ToArray();
+
+    // A hit or explosion effect prefab; it removes itself 2 s after it appears.
+    public static GameObject Effect(string name) => Host.Prefab(new GameObject(name, typeof(ParticleSystem), typeof(MsDestoryObject)));
 
     static string Pct(UISprite s) => Mathf.RoundToInt(s.fillAmount * 100) + "%";
     static string CD(UISprite s) => s.fillAmount > 0 ? Pct(s) + " left" : "ready";

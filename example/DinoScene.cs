@@ -1,8 +1,8 @@
 // The dinosaur game (`dino`): the player rig, SYLANIX_SceneCtrl with its four regions, the bucket and the dinosaur prefabs.
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
+using static Common;
 
 public static class DinoScene
 {
@@ -115,11 +115,4 @@ public static class DinoScene
         t.position = pos;
         return t;
     }
-
-    static GameObject Effect(string name) => Host.Prefab(new GameObject(name, typeof(MsDestoryObject)));
-
-    static Texture2D[] Tex(string name, int n) => Enumerable.Range(0, n).Select(i => new Texture2D(64, 64) { name = name + i }).ToArray();
-
-    static void Set(object o, string field, object v) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, v);
 }

@@ -2,9 +2,9 @@
 // points, a bucket, and three monster prefabs (near, far with bullets, fire).
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
+using static Common;
 
 public static class MsScene
 {
@@ -42,7 +42,7 @@ public static class MsScene
             muzzle[i].enabled = false;
         }
         Set(m, "uiList", muzzle);
-        Set(m, "uiTexturesList", new[] { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) });
+        Set(m, "uiTexturesList", Tex("fire", 3));
         Set(m, "m_RadarView", c.hud.radarView);
         // 大枪火焰判定框（魔兽场景）；丧尸场景没有，大枪改为两发射击
         if (ms)
@@ -137,12 +137,6 @@ public static class MsScene
         return mon;
     }
 
-    static GameObject Effect(string name)
-    {
-        var g = new GameObject(name, typeof(ParticleSystem), typeof(MsDestoryObject));
-        return Host.Prefab(g);
-    }
-
     static Transform Child(string name, Transform parent, Vector3 pos)
     {
         Transform t = new GameObject(name).transform;
@@ -160,7 +154,4 @@ public static class MsScene
         b.size = size;
         return b;
     }
-
-    static void Set(object o, string field, object v) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, v);
 }

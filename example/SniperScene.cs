@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
+using static Common;
 
 /// <summary>The sniper game (`sniper`) and its machine-gun mode (`wow`).</summary>
 public static class SniperScene
@@ -42,7 +42,7 @@ public static class SniperScene
         pc.timeTX = Common.Add<UILabel>("Time", r);
         pc.shootSound = pc.gameObject.AddComponent<AudioSource>();
         pc.shootSound.clip = new AudioClip { name = "snipe" };
-        pc.breakTexList = new[] { Tex("break0"), Tex("break1") };
+        pc.breakTexList = Tex("break", 2);
         pc.hitMonsterEffcet = Effect("hitMonster");
         pc.hitMonsterEffcetGround = Effect("hitGround");
         pc.bmob = Effect("bmob");
@@ -50,7 +50,7 @@ public static class SniperScene
         pc.jjBullet = Host.Prefab(new GameObject("jjBullet", typeof(JJBulletPlayer))).GetComponent<JJBulletPlayer>();
         pc.shootpos = Point("shootpos", new Vector3(0.3f, -0.3f, 0.5f), c.main.transform).transform;
         Set(pc, "gunFireRender", new[] { Point("gunFire", new Vector3(0, -0.2f, 0.6f), c.main.transform).AddComponent<MeshRenderer>() });
-        Set(pc, "uiTexturesList", Enumerable.Range(0, 4).Select(i => Tex("fire" + i)).ToArray());
+        Set(pc, "uiTexturesList", Tex("fire", 4));
         Set(pc, "skillIcon", Common.Add<UnityEngine.UI.Image>("SkillIcon", r));
         Set(pc, "iconImage", new[] { new Sprite { name = "smallgun" }, new Sprite { name = "biggun" } });
 
@@ -121,14 +121,6 @@ public static class SniperScene
         return g;
     }
 
-    static Texture2D Tex(string name) => new Texture2D(64, 64) { name = name };
-
-    static GameObject Effect(string name)
-    {
-        var g = new GameObject(name, typeof(ParticleSystem), typeof(MsDestoryObject));
-        return Host.Prefab(g);
-    }
-
     // 敌兵：面向玩家，射击动画的事件 Show/Close 带来伤害
     static GameObject Enemy(string name)
     {
@@ -140,9 +132,6 @@ public static class SniperScene
         g.GetComponent<Animator>().AddClip("shoot", "Shoot", 1f, false, "0.3:Show", "0.6:Close");
         return Host.Prefab(g);
     }
-
-    static void Set(object o, string field, object v) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, v);
 
     static void Hud(PlayerController pc, SniperMove move)
     {

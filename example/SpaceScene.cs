@@ -1,10 +1,10 @@
 // The space fighter (`space`) and fish catching (`fish`) games: TkswzSceneCtrl, PlayerCtrl on the gyro-turned ARCamera, fighter or fish prefabs.
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
+using static Common;
 
 public static class SpaceScene
 {
@@ -93,14 +93,6 @@ public static class SpaceScene
         Set(g.AddComponent<T>(), "hitEffect", Effect(name + "Hit"));
         return Host.Prefab(g);
     }
-
-    static GameObject Effect(string name) => Host.Prefab(new GameObject(name, typeof(ParticleSystem), typeof(MsDestoryObject)));
-
-    static Texture2D[] Tex(string name, int n) => Enumerable.Range(0, n).Select(i => new Texture2D(64, 64) { name = name + i }).ToArray();
-
-    public static object Get(object o, string field) => Field(o, field).GetValue(o);
-    static void Set(object o, string field, object v) => Field(o, field).SetValue(o, v);
-    static FieldInfo Field(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
     static void Hud()
     {

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
+using static Common;
 
 /// <summary>Tower defense: the tower at the origin, four spawn points, two boss points, three skill towers, the image target.</summary>
 public static class TowerScene
@@ -72,7 +73,7 @@ public static class TowerScene
         fire.transform.localPosition = new Vector3(0.3f, -0.3f, 1);
         fire.gameObject.AddComponent<MeshRenderer>().enabled = false;
         Common.Add<MeshRenderer>("GunFire2", fire.transform).enabled = false;
-        Set(fire, "m_Textures", new[] { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) });
+        Set(fire, "m_Textures", Tex("fire", 3));
         Set(m, "m_GunFireFrameAnimation", fire);
         m._lineStarttran = fire.transform;
 
@@ -81,9 +82,6 @@ public static class TowerScene
         target.AddComponent<TowerTrackableEventHandler>();
         Program.Hud = Print;
     }
-
-    static void Set(object o, string field, object v) =>
-        o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(o, v);
 
     static Transform Empty(string name, Transform parent, Vector3 pos)
     {

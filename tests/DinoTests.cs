@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +10,7 @@ public class DinoTests
     static SYLANIX_SceneCtrl Sc => SYLANIX_SceneCtrl.Instance;
     static SYLANIX_NPCCtrl[] Dinos => Host.Objects.Select(g => g.GetComponent<SYLANIX_NPCCtrl>()).Where(n => n != null).ToArray();
     static AudioPlayController Audio => AudioPlayController.audioManager;
-    static T Get<T>(object o, string f) => (T)o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+    static T Get<T>(object o, string f) => (T)Common.Get(o, f);
 
     static void Load()
     {

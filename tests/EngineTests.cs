@@ -91,7 +91,7 @@ public class EngineTests
             a = go.GetComponent<MeshRenderer>();
             b = c.GetComponent<MeshRenderer>();
             fire = go.AddComponent<SYLANIX_GunFireFrameAnimation>();
-            typeof(SYLANIX_GunFireFrameAnimation).GetField("m_Textures", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(fire, tex);
+            Common.Set(fire, "m_Textures", tex);
         });
         fire.StartPlayShootFire();
         Assert.True(a.enabled && b.enabled);

@@ -14,7 +14,7 @@ public class MsTests
     static MsMonster[] Alive() => All().Where(x => x.curHP > 0).ToArray();
     static int Hits => ReciveBluetooth.Instance.link.Received.Count;
     static float Z => M.transform.parent.position.z;
-    static MS_RegionEntity[] Zones() => (MS_RegionEntity[])typeof(MsCreatMonster).GetField("allRegion", (System.Reflection.BindingFlags)36).GetValue(C);
+    static MS_RegionEntity[] Zones() => (MS_RegionEntity[])Common.Get(C, "allRegion");
     static void Score(int s) => Assert.InRange(s - C.gameTime * 10 - C.score, -1, 1);
 
     static void Play(Action scene, bool tap = true)

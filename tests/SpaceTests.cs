@@ -211,7 +211,7 @@ public class SpaceTests
         var inView = Sc.GetNpcsInCamera();
         p.SwitchGun();
         Host.Step();
-        Assert.All(inView.Select(t => t.GetComponent<NpcCtrl>()), n => Assert.True(n.MaxHP > 180 ? (int)SpaceScene.Get(n, "currHP") == n.MaxHP - 180 : n == null));
+        Assert.All(inView.Select(t => t.GetComponent<NpcCtrl>()), n => Assert.True(n.MaxHP > 180 ? (int)Common.Get(n, "currHP") == n.MaxHP - 180 : n == null));
         Assert.True(Camera.main.transform.Find("effect_bigmove").GetComponent<ParticleSystem>().isPlaying);
         var all = Npcs;
         p.SwitchGun();
@@ -261,7 +261,7 @@ public class SpaceTests
     {
         Start(true);
         Host.Run(60);
-        float remain = (float)SpaceScene.Get(PlayerCtrl.Instance, "m_PrevTimeRemain");
+        float remain = (float)Common.Get(PlayerCtrl.Instance, "m_PrevTimeRemain");
         Assert.Equal(remain / 180, Hud.hpBar.fillAmount, 2);
         Host.Run(120);
         Assert.Equal(0, Hud.hpBar.fillAmount);
