@@ -18,15 +18,12 @@ public static class MsScene
         int zones = ms ? 3 : 5;
         Box("Ground", null, new Vector3(0, -0.5f, 150), new Vector3(200, 1, 400), "gound", 0);
 
-        // 关卡在玩家之前建好，它的 Start 先于 MsManager 的 Start 运行
-        MsCreatMonster cm = Common.Add<MsCreatMonster>("MsCreatMonster", null);
-        cm.sceneType = type;
-
-        // 玩家：父物体带寻路，子物体上是 MsManager，主摄像机在其下
+        // 玩家：父物体带寻路，子物体上是 MsManager 和关卡（MsCreatMonster），主摄像机在其下 1.5 米高
         var rig = new GameObject("Player");
         rig.AddComponent<NavMeshAgent>().speed = 10;
-        Transform me = Child("MsManager", rig.transform, new Vector3(0, 1.5f, 0)), cam = c.main.transform;
+        Transform me = Child("MsManager", rig.transform, Vector3.zero), cam = c.main.transform;
         c.main.transform.parent.SetParent(me, false);
+        c.main.transform.parent.localPosition = new Vector3(0, 1.5f, 0);
         me.gameObject.AddComponent<LineRenderer>().enabled = false;
         MsManager m = me.gameObject.AddComponent<MsManager>();
         m.CrossPoint = Child("CrossPoint", cam, new Vector3(0, 0, 10));
@@ -44,6 +41,8 @@ public static class MsScene
         Set(m, "uiList", muzzle);
         Set(m, "uiTexturesList", Tex("fire", 3));
         Set(m, "m_RadarView", c.hud.radarView);
+        MsCreatMonster cm = me.gameObject.AddComponent<MsCreatMonster>();
+        cm.sceneType = type;
         // 大枪火焰判定框（魔兽场景）；丧尸场景没有，大枪改为两发射击
         if (ms)
         {

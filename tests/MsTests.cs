@@ -121,7 +121,16 @@ public class MsTests
     public void ZoneGoalsWalkOnThenWin()
     {
         Play(MsScene.Ms);
-        KillUntil(() => Tip == "进入下一关！");
+        KillUntil(() => Kills == "9/10", 1);
+        while (Alive().Length == 0) Host.Step();
+        // 震屏未结束时进入下一关：iTween 被移除，MsManager 回到原位
+        while (M.GetComponent<iTween>() == null) M.Hitby(1, 0);
+        Host.Step(2);
+        Alive()[0].Hitby(1000);
+        Host.Step();
+        Assert.Equal("进入下一关！", Tip);
+        Assert.Null(M.GetComponent<iTween>());
+        Assert.Equal(Vector3.zero, M.transform.localPosition);
         Host.Run(2.5f);
         Assert.InRange(Z, 1, 59);
         Assert.Empty(All());

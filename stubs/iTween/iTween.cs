@@ -31,10 +31,12 @@ public class iTween : MonoBehaviour
         timeLeft -= Time.deltaTime;
         if (timeLeft <= 0f)
         {
-            transform.localPosition = origin;
             Destroy(this);
             return;
         }
         transform.localPosition = origin + new Vector3(amount.x * Random.Range(-1f, 1f), amount.y * Random.Range(-1f, 1f), amount.z * Random.Range(-1f, 1f));
     }
+
+    // Removed, when time is up or by another script: put the object back.
+    void OnDestroy() => transform.localPosition = origin;
 }
