@@ -556,7 +556,6 @@ public class DefensiveTowerGameManager : MonoBehaviour
 		_audio.PlayOneShot(_audioList[4]);
 		Bulletnum = 30;
 		UpdateAmmo();
-		UpdateScore();
 	}
 
     public Image PauseWindow;

@@ -670,6 +670,7 @@ public class PlayerController : MonoBehaviour
         }
 
         AudioPlayController.audioManager.PlayAudio(15);
+        if (isWOW) secondAmmo_cur--; else firstAmmo_cur--;
         UpdateAmmo();
         shootSound.Play();
 

@@ -28,6 +28,7 @@ public class SniperTests
             Host.Click(0);
             Host.Run(0.4f);
             if (pc.isWOW && pc.firstAmmo_cur < 5) Host.Click(1);
+            if (!pc.isWOW && pc.firstAmmo_cur == 0) Program.Call("PlayerController.Record");
         }
         Assert.Equal(k + 1, pc.killNum);
     }
@@ -90,6 +91,18 @@ public class SniperTests
         Host.Run(0.5f);
         Assert.Equal(Vector3.zero, pc.sight.transform.localPosition);
         Assert.Equal(Vector3.zero, pc.sightBG.transform.localPosition);
+        // 每发消耗一发子弹；打空后只响空枪声、打不中；换弹补满
+        Assert.Equal((pc.firstAmmo_max - 1f) / pc.firstAmmo_max, Hud.bulletBar.fillAmount, 3);
+        pc.firstAmmo_cur = 0;
+        Host.Click(1);
+        Host.Run(0.6f);
+        Program.Aim("NPC");
+        Host.Click(0);
+        Host.Step();
+        Assert.Equal("audio3", AudioPlayController.audioManager.myAudio.lastPlayed.name);
+        Assert.All(pc.currentMonsterList, e => Assert.Equal(100, e.blood));
+        Program.Call("PlayerController.Record");
+        Assert.Equal(1f, Hud.bulletBar.fillAmount);
     }
 
     [Fact]

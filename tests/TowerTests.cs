@@ -103,7 +103,6 @@ public class TowerTests
         m.Bulletnum = 3;
         Program.Command("call DefensiveTowerGameManager.ChangBullet");
         Assert.Equal(30, m.Bulletnum);
-        Assert.Equal("-500", Hud.scoreLabel.text);
         Program.Command("key A");
         Assert.False(m.ShowFireTower.activeSelf);
         Host.Run(20);
