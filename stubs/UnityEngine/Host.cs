@@ -21,7 +21,6 @@ namespace UnityEngine
         public void Invoke(string method, float time) => Host.invokes.Add(new Host.Invocation { owner = this, method = method, at = Time.time + time, repeat = -1 });
         public void InvokeRepeating(string method, float time, float rate) =>
             Host.invokes.Add(new Host.Invocation { owner = this, method = method, at = Time.time + time, repeat = rate });
-        public void CancelInvoke() => Host.invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string method) => Host.invokes.RemoveAll(i => i.owner == this && i.method == method);
 
         public static void print(object message) => Debug.Log(message);
@@ -46,7 +45,6 @@ namespace UnityEngine
     {
         public float progress;
         public bool isDone;
-        public bool allowSceneActivation = true;
         internal int scene;
     }
 
@@ -198,7 +196,7 @@ namespace UnityEngine
             if (loading != null)
             {
                 loading.progress = Math.Min(0.9f, loading.progress + 0.1f);
-                if (loading.progress >= 0.9f && loading.allowSceneActivation)
+                if (loading.progress >= 0.9f)
                 {
                     AsyncOperation op = loading;
                     Load(scenes[op.scene]);

@@ -53,7 +53,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -95,7 +94,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
@@ -119,12 +117,10 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public bool CompareTag(string t) => gameObject.tag == t;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => gameObject.GetComponent(t);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public void SendMessage(string method, object value = null) => gameObject.SendMessage(method, value);
     }
 
     public class Behaviour : Component
@@ -132,8 +128,6 @@ namespace UnityEngine
         bool _enabled = true;
         public bool enabled { get => _enabled; set { _enabled = value; } }
     }
-
-    public enum Space { World, Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -143,7 +137,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => _parent; set => SetParent(value, true); }
+        public Transform parent => _parent;
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
@@ -170,9 +164,9 @@ namespace UnityEngine
             get => _parent == null ? localRotation : _parent.rotation * localRotation;
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
@@ -187,8 +181,7 @@ namespace UnityEngine
             return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
         }
 
-        public void Translate(Vector3 v, Space s = Space.Self) => position += s == Space.Self ? rotation * v : v;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+        public void Translate(Vector3 v) => position += rotation * v;
         public void LookAt(Transform t) => LookAt(t.position);
         public void LookAt(Vector3 p) { if (p != position) rotation = Quaternion.LookRotation(p - position); }
 

@@ -44,8 +44,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 point;
-        public float distance;
-        public Transform transform => collider.transform;
     }
 
     public struct ContactPoint
@@ -58,7 +56,6 @@ namespace UnityEngine
         public Collider collider;
         public ContactPoint[] contacts;
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct LayerMask
@@ -85,7 +82,7 @@ namespace UnityEngine
             foreach (Collider c in Live(layerMask))
             {
                 float d = Enter(c.bounds, ray);
-                if (d >= 0 && d <= best) { best = d; hit = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) }; }
+                if (d >= 0 && d <= best) { best = d; hit = new RaycastHit { collider = c, point = ray.GetPoint(d) }; }
             }
             return hit.collider != null;
         }

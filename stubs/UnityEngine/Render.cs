@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     public class Camera : Behaviour
     {
@@ -131,7 +131,6 @@ namespace UnityEngine
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
         Clip current;
         float time;
-        public float speed = 1;
 
         /// <summary>The example's part: the clip that `param` starts, with its state name, length and events ("0.3:Method").</summary>
         public void AddClip(string param, string state, float length, bool hold, params string[] events) =>
@@ -169,7 +168,7 @@ namespace UnityEngine
             if (current == null) return;
             Clip c = current;
             float before = time;
-            time += Time.deltaTime * speed;
+            time += Time.deltaTime;
             bool last = time >= c.length;
             foreach (var e in c.events)
                 if (e.time >= before && (e.time < time || last && e.time <= c.length) && current == c) gameObject.SendMessage(e.method);
@@ -183,10 +182,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour
-    {
-        public Color color = Color.white;
-    }
+    public class Graphic : Behaviour { }
     public class Text : Graphic
     {
         public string text = "";

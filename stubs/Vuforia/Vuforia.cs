@@ -6,12 +6,11 @@ namespace Vuforia
 {
     public class CameraDevice
     {
-        public enum FocusMode { FOCUS_MODE_NORMAL, FOCUS_MODE_CONTINUOUSAUTO }
+        public enum FocusMode { FOCUS_MODE_CONTINUOUSAUTO }
 
         public static readonly CameraDevice Instance = new CameraDevice();
-        public FocusMode Focus { get; private set; }
 
-        public bool SetFocusMode(FocusMode mode) { Focus = mode; return true; }
+        public bool SetFocusMode(FocusMode mode) { return true; }
     }
 
     public class WordAbstractBehaviour : MonoBehaviour { }
