@@ -101,12 +101,6 @@ public static class TowerScene
         return g;
     }
 
-    static GameObject Effect(string name)
-    {
-        var g = new GameObject(name, typeof(ParticleSystem));
-        return Host.Prefab(g);
-    }
-
     static GameObject Shot(string name, int id, float speed, float power)
     {
         GameObject g = Box(name, null, Vector3.zero, Vector3.one * 0.4f, true);
@@ -122,7 +116,6 @@ public static class TowerScene
         TowerAttack t = g.AddComponent<TowerAttack>();
         t.BulletPrefab = bullet;
         t.FirePos = Empty("Muzzle", g.transform, new Vector3(0, 3, 0));
-        t.Aggressivity = bullet.GetComponent<Bullet>().Aggressivity;
         g.SetActive(false);
         return g;
     }

@@ -11,10 +11,6 @@ public class AudioPlayController : MonoBehaviour
     void Awake()
     {
         audioManager = this;
-        if (myAudio == null)
-        {
-            myAudio = GetComponent<AudioSource>();
-        }
     }
 
     // 播放一次音效，不打断 myAudio 上正在循环的声音

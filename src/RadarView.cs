@@ -3,8 +3,6 @@ using UnityEngine;
 
 public class RadarView : MonoBehaviour
 {
-    // 雷达中心（玩家），为空时用主摄像机
-    public Transform player;
     // 敌人点
     public GameObject dotPrefab;
     // 探测距离（米）
@@ -41,7 +39,7 @@ public class RadarView : MonoBehaviour
             Destroy(dots[dots.Count - 1].gameObject);
             dots.RemoveAt(dots.Count - 1);
         }
-        Transform center = player != null ? player : Camera.main.transform;
+        Transform center = Camera.main.transform;
         Quaternion toLocal = Quaternion.Euler(0, -center.eulerAngles.y, 0);
         for (int i = 0; i < enemies.Count; i++)
         {

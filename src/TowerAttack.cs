@@ -11,8 +11,6 @@ public class TowerAttack : MonoBehaviour
 
     public float Interval = 1;
 
-    public float Aggressivity = 50;
-
     List<GameObject> targets = new List<GameObject>();
 
     float timer = 0;
@@ -29,7 +27,6 @@ public class TowerAttack : MonoBehaviour
         GameObject go = Instantiate(BulletPrefab, FirePos.position, FirePos.rotation) as GameObject;
         Bullet bullet = go.GetComponent<Bullet>();
         bullet.SetTarget(targets[0].transform);
-        bullet.Aggressivity = Aggressivity;
     }
 
     //怪物进入范围

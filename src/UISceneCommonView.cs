@@ -41,12 +41,35 @@ public class UISceneCommonView : MonoBehaviour
         }
     }
 
-    public void AddHPSkill_Init(float cd) { InitCD(0, cd); }
-    public bool AddHPSkill_BeginCD() { return BeginCD(0); }
-    public void AddHPSkill_ResetCD() { ResetCD(0); }
-    public void SwitchGunSkill_Init(float cd) { InitCD(1, cd); }
-    public bool SwitchGunSkill_BeginCD() { return BeginCD(1); }
-    public void SwitchGunSkill_ResetCD() { ResetCD(1); }
+    public void AddHPSkill_Init(float cd)
+    {
+        InitCD(0, cd);
+    }
+
+    public bool AddHPSkill_BeginCD()
+    {
+        return BeginCD(0);
+    }
+
+    public void AddHPSkill_ResetCD()
+    {
+        ResetCD(0);
+    }
+
+    public void SwitchGunSkill_Init(float cd)
+    {
+        InitCD(1, cd);
+    }
+
+    public bool SwitchGunSkill_BeginCD()
+    {
+        return BeginCD(1);
+    }
+
+    public void SwitchGunSkill_ResetCD()
+    {
+        ResetCD(1);
+    }
 
     void InitCD(int i, float cd)
     {

@@ -5,9 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Weapon
 {
-    public int id;
     public int attack;
-    public GameObject bulletPrefab;
     private float shootInterval;
     private int maxBulletCount;
     private int bulletCount;
@@ -16,11 +14,9 @@ public class Weapon
 
     public Weapon(int id, int attack, float shootRate, int maxBulletCount, GameObject bulletPrefab, bool isNormalBullet)
     {
-        this.id = id;
         this.attack = attack;
         shootInterval = 1 / shootRate;
         this.maxBulletCount = bulletCount = maxBulletCount;
-        this.bulletPrefab = bulletPrefab;
         this.isNormalBullet = isNormalBullet;
     }
 

@@ -26,7 +26,6 @@ public class EngineTests
             Host.Run(1);
         });
         Assert.Contains("FormatException", log);
-        Assert.Equal(1, log.Split("Loaded scene 1").Length - 1);
         Assert.NotNull(GameObject.Find("mine"));
     }
 

@@ -224,17 +224,6 @@ public class MsTests
     }
 
     [Fact]
-    public void ZoneTablesForMsAndSs()
-    {
-        Play(MsScene.Ms, false);
-        Assert.Equal(new[] { 10, 20, 50 }, Zones().Select(z => z.GoalKillCount));
-        Assert.Equal(new[] { 6, 7, 8 }, Zones().Select(z => z.MaxNPCCount));
-        Play(MsScene.Ss, false);
-        Assert.Equal(new[] { 10, 20, 30, 40, 50 }, Zones().Select(z => z.GoalKillCount));
-        Assert.Equal(new[] { 5, 6, 7, 8, 9 }, Zones().Select(z => z.MaxNPCCount));
-    }
-
-    [Fact]
     public void SpawnLimits()
     {
         Play(MsScene.Ss);

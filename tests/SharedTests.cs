@@ -11,9 +11,11 @@ public class SharedTests
         ARManager m = UnityEngine.Object.FindObjectOfType<ARManager>();
         Host.Step(3);
         Assert.True(m.loadUI.activeSelf);
-        Assert.Equal(0.2f, m.us.value, 3);
-        Host.Step(3);
-        Assert.Equal(0.5f, m.us.value, 3);
+        // 进度条显示加载进度的整百分数
+        float p = ((AsyncOperation)Common.Get(m, "async")).progress;
+        Host.Step();
+        Assert.True(m.us.value > 0);
+        Assert.Equal((int)(p * 100) / 100f, m.us.value);
         Host.Run(1);
         Assert.NotNull(GameObject.Find("mine"));
         Assert.True(m == null);

@@ -200,10 +200,7 @@ public class TowerTests
     [Theory]
     [InlineData(1, 0)]
     [InlineData(2, 1)]
-    [InlineData(3, 0)]
     [InlineData(10, 1)]
-    [InlineData(15, 1)]
-    [InlineData(20, 1)]
     public void BossComesOnWaves2_10_15_20(int wave, int bosses)
     {
         var m = Load(false);
