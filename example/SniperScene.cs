@@ -49,7 +49,9 @@ public static class SniperScene
         pc.jjEnemy = new[] { Enemy("jjEnemy0"), Enemy("jjEnemy1") };
         pc.jjBullet = Host.Prefab(new GameObject("jjBullet", typeof(JJBulletPlayer))).GetComponent<JJBulletPlayer>();
         pc.shootpos = Point("shootpos", new Vector3(0.3f, -0.3f, 0.5f), c.main.transform).transform;
-        Set(pc, "gunFireRender", new[] { Point("gunFire", new Vector3(0, -0.2f, 0.6f), c.main.transform).AddComponent<MeshRenderer>() });
+        MeshRenderer gunFire = Point("gunFire", new Vector3(0, -0.2f, 0.6f), c.main.transform).AddComponent<MeshRenderer>();
+        gunFire.enabled = false;
+        Set(pc, "gunFireRender", new[] { gunFire });
         Set(pc, "uiTexturesList", Tex("fire", 4));
         Set(pc, "skillIcon", Common.Add<UnityEngine.UI.Image>("SkillIcon", r));
         Set(pc, "iconImage", new[] { new Sprite { name = "smallgun" }, new Sprite { name = "biggun" } });
@@ -139,6 +141,7 @@ public static class SniperScene
         UILabel jump = GameObject.Find("jump").GetComponent<UILabel>();
         Console.WriteLine("jump: " + (jump.alpha > 0.01f ? jump.text : "-") + " | gun " + pc.gun_type + " | fov " + pc.mainCamera.fieldOfView.ToString("0.#")
             + " | stand " + move._Length + (move.isMoving ? " (walking)" : "") + " | ammo " + pc.firstAmmo_cur + "/" + pc.secondAmmo_cur + " | reloads " + pc.recordNum
+            + " | muzzle " + (GameObject.Find("gunFire").GetComponent<MeshRenderer>().enabled ? "on" : "off")
             + " | buckets " + GameObject.FindGameObjectsWithTag("Bucket").Length + " | boxes " + string.Join(",", GameObject.FindGameObjectsWithTag("Box").Select(b => b.name)));
     }
 }

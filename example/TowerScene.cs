@@ -157,7 +157,7 @@ public static class TowerScene
             + " (" + (m.WaveAnimation.StateName ?? "hidden") + ") | bullets " + m.Bulletnum + " | fire " + On(m.ShowFireTower)
             + " electric " + On(m.ShowElectricTower) + " arrow " + On(m.ShowArrowTower) + " | crystal " + (m.Shuijing.color.g < 1 ? "red" : "white")
             + " | tower anim " + (m.HeadquartersTower.playing ?? "-") + " | gun hits " + ReciveBluetooth.Instance.link.Received.Count
-            + " | guide " + On(MS_GuideCtrl.Instance.guidePanel) + " | sound " + (a.lastPlayed != null ? a.lastPlayed.name : "-"));
+            + " | boss bar " + m.BossHp.fillAmount.ToString("0.##") + " | guide " + On(MS_GuideCtrl.Instance.guidePanel) + " | sound " + (a.lastPlayed != null ? a.lastPlayed.name : "-"));
         foreach (Moveing mv in Host.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Moveing>()).Where(x => x != null))
             Console.WriteLine("  " + mv.name + " hp " + mv.MonsterHP + " " + (mv.ShortMonster != null ? mv.ShortMonster.StateName ?? "walk" : "-")
                 + " at " + Vector3.Distance(mv.transform.position, m._ExitPos.position).ToString("0.0") + " m");

@@ -98,6 +98,8 @@ public class DefensiveTowerGameManager : MonoBehaviour
 
 	private float Bosshp;
 
+	private Moveing m_Boss;
+
 	public Camera _cam;
     //防御等级
     public Text DefNum;
@@ -236,18 +238,19 @@ public class DefensiveTowerGameManager : MonoBehaviour
 				Destroy(effShow,2.0f);
 			}
 
-			if (_monsterDegree == WaveNum - 1 && WaveNum == 2 ||  WaveNum == 10 || WaveNum == 15 || WaveNum == 20)
+			if (_monsterDegree == WaveNum - 1 && (WaveNum == 2 ||  WaveNum == 10 || WaveNum == 15 || WaveNum == 20))
 			{
 				int v_Boss = UnityEngine.Random.Range(0, BossPostion.Length);
 				//怪物模型的随机
 				int _BossGui = UnityEngine.Random.Range(0, BossMonster.Length);
 				//第十波、第十五波、第二十波是BOSS波
-				GameObject Gui = Instantiate(BossMonster[_BossGui], BossPostion[UnityEngine.Random.Range(0, BossPostion.Length)].position, Quaternion.identity) as GameObject;
-				GameObject effShow = Instantiate(MonsterEff[1], MonsterCreat[v_Boss].position, Quaternion.identity)as GameObject;
+				GameObject Gui = Instantiate(BossMonster[_BossGui], BossPostion[v_Boss].position, Quaternion.identity) as GameObject;
+				GameObject effShow = Instantiate(MonsterEff[1], BossPostion[v_Boss].position, Quaternion.identity)as GameObject;
 				effShow.transform.SetParent(Gui.transform);
 				BossHp.fillAmount = Gui.GetComponent<Moveing>().MonsterHP;
 				Gui.GetComponent<Moveing>().SetmonsterAttack(_monsterDegree*10);
 				Gui.GetComponent<Moveing>().SetMonsterHP(300 + (_monsterDegree * 200));
+				m_Boss = Gui.GetComponent<Moveing>();
 				Destroy(effShow,2.0f);
 			}
 			
@@ -391,6 +394,7 @@ public class DefensiveTowerGameManager : MonoBehaviour
 			Shoot();
 
 		}
+		Bosshp = m_Boss != null ? m_Boss.MonsterHP : 0;
 		BossHp.fillAmount = Bosshp  / 1000;
 		TowerHp.fillAmount = HeadTowerHp / 1000;
 
@@ -611,7 +615,6 @@ public class DefensiveTowerGameManager : MonoBehaviour
 		try
 		{
 			Chuizi.SetActive(false);
-			StartCoroutine(CloseChui());
 		}
 		catch (Exception)
 		{

@@ -388,8 +388,8 @@ public class MsManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Refills only the current gun and counts a reload, which costs 500 points at the next score
-    /// update.
+    /// Refills the current gun, and the small-gun ammo that both guns fire on, and counts a reload,
+    /// which costs 500 points at the next score update.
     /// </summary>
     public void Record()
     {
@@ -400,6 +400,7 @@ public class MsManager : MonoBehaviour {
         else
         {
             secondAmmo_cur = secondAmmo_max;
+            firstAmmo_cur = firstAmmo_max;
         }
         UpdateAmmo();
         AudioPlayController.audioManager.PlayAudio(2);
@@ -421,14 +422,15 @@ public class MsManager : MonoBehaviour {
     }
     public void ChangeGun()
     {
-        // Does nothing while the switch skill is on cooldown, including when the automatic
-        // switch-back from Update calls it.
+        // Does nothing while the switch skill is on cooldown. The big-gun time starts anew on
+        // each switch to it, so the automatic switch-back from Update comes after the cooldown.
         if (UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_BeginCD())
         {
             if (gun_type == GUN_TYPE.smallgun)
             {
                 attackTimer = 0;
                 isSecondGun = false;
+                ChangeGunCDTimer = 0;
                 MsZXController.zxController.ChangeGun(1);
                 gun_type = GUN_TYPE.biggun;
                 demage = 100;

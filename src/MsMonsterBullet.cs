@@ -5,13 +5,13 @@ public class MsMonsterBullet : MonoBehaviour {
     public int demage =10;
 	// Use this for initialization
 	void Start () {
-	
+        // A missed shot is gone after two seconds, 300 units on.
+        Destroy(gameObject, 2);
 	}
 	
 	// Update is called once per frame
 	void Update () {
-        // Flies 150 units per second along the facing given by LookAt at spawn. This script
-        // destroys it only when it hits the target.
+        // Flies 150 units per second along the facing given by LookAt at spawn.
         transform.Translate(Vector3.forward * 150 * Time.deltaTime);
     }
     void OnTriggerEnter(Collider other)

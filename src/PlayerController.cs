@@ -304,7 +304,7 @@ public class PlayerController : MonoBehaviour
             gunFireRender[i].enabled = true;
         }
         int j = 0;
-        while (true)
+        while (j < uiTexturesList.Length)
         {
             for (int i = 0; i < gunFireRender.Length; i++)
             {
@@ -315,6 +315,10 @@ public class PlayerController : MonoBehaviour
             }
             j++;
             yield return new WaitForSeconds(0.02f);
+        }
+        for (int i = 0; i < gunFireRender.Length; i++)
+        {
+            gunFireRender[i].enabled = false;
         }
     }
 
@@ -430,7 +434,7 @@ public class PlayerController : MonoBehaviour
     void GenerateEnemy()
     {
         GameObject pos = GetFirstPOS();
-        if (pos != null && targetCreatMonsterNum_cur <= targetCreatMonsterNum_max)
+        if (pos != null && targetCreatMonsterNum_cur < targetCreatMonsterNum_max)
         {
             pos.name = pos.name + "*";
             GameObject enemy = Instantiate(jjEnemy[UnityEngine.Random.Range(0, jjEnemy.Length)], pos.transform.position, Quaternion.identity) as GameObject;

@@ -124,10 +124,11 @@ public class PlayerCtrl : MonoBehaviour
         }
 
         //游戏时间减少hp
-        if ((TkswzSceneCtrl.Instance.scene_type == Scene_TYPE.fish) && Time.time > nextCountDownTime)
+        if ((TkswzSceneCtrl.Instance.scene_type == Scene_TYPE.fish) && !TkswzSceneCtrl.Instance.isGameOver && Time.time > nextCountDownTime)
         {
             float remainTime = gameTimeLimit - TkswzSceneCtrl.Instance.GameTime;
             currHP -= (int)(m_PrevTimeRemain / gameTimeLimit * maxHP) - (int)(remainTime / gameTimeLimit * maxHP);
+            currHP = currHP < 0 ? 0 : currHP;
             //刷新剩余时间
             m_PrevTimeRemain = remainTime;
 

@@ -252,7 +252,7 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
             return;
         }
 
-        if (firstAmmo_cur <= 0)
+        if ((gun_type == GUN_TYPE.smallgun ? firstAmmo_cur : secondAmmo_cur) <= 0)
         {
             //没子弹的音效
             AudioPlayController.audioManager.PlayAudio(3);
@@ -269,6 +269,8 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
             }
             else
             {
+                secondAmmo_cur--;
+
                 //播放大枪枪声
                 AudioPlayController.audioManager.PlayAudio(1);
             }

@@ -114,11 +114,13 @@ public class DinoTests
     public void BigGunHitsHarderFiresFreelyAndGoesBackAfter5s()
     {
         Begin();
+        Common.Set(Pc, "firstAmmo_cur", 0);
         Press("ChangeGun");
         Assert.True(Big);
         Camera.main.transform.rotation = Quaternion.Euler(45, 0, 0);
         Burst(1);
         Assert.Equal(5, Host.Objects.Count(g => g.name == "HitGround(Clone)"));
+        Assert.Equal(0.9f, Hud.bulletBar.fillAmount, 3);
         Host.Run(2);
         Press("ChangeGun");
         Assert.True(Big);

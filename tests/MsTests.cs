@@ -176,7 +176,10 @@ public class MsTests
         int hp = M.curHP;
         M.ReHP();
         Assert.Equal(hp + 100, M.curHP);
+        M.firstAmmo_cur = 0;
         M.ChangeGun();
+        M.Record();
+        Assert.Equal(100, M.firstAmmo_cur);
         Host.Run(3);
         MsMonster x = Alive().OrderBy(a => a.transform.position.magnitude).First();
         Aim(x);
@@ -202,6 +205,24 @@ public class MsTests
         Host.Mouse(0, true);
         Host.Run(5.1f);
         Assert.Equal(2, Host.Objects.Count(g => g.name == "HitGround(Clone)"));
+    }
+
+    [Fact]
+    public void BigGunTimeStartsAnewOnEachSwitch()
+    {
+        Play(MsScene.Ss);
+        Host.Run(8);
+        M.ChangeGun();
+        Host.Run(8.5f);
+        M.ChangeGun();
+        Assert.Equal(MsManager.GUN_TYPE.smallgun, M.gun_type);
+        Host.Run(8.1f);
+        M.ChangeGun();
+        Host.Run(8.8f);
+        Assert.Equal(MsManager.GUN_TYPE.biggun, M.gun_type);
+        Assert.False(M.isSecondGun);
+        Host.Run(0.3f);
+        Assert.Equal(MsManager.GUN_TYPE.smallgun, M.gun_type);
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class SniperTests
         Assert.Equal(0, Npcs);
         Host.Run(2);
         GameObject[] pos = GameObject.FindGameObjectsWithTag("POS");
-        Assert.Equal(PlayerController.m_PlayerController.targetCreatMonsterNum_max + 1, Npcs);
+        Assert.Equal(PlayerController.m_PlayerController.targetCreatMonsterNum_max, Npcs);
         Assert.Equal(Npcs, pos.Count(p => p.name.EndsWith("*")));
     }
 
@@ -53,11 +53,11 @@ public class SniperTests
         PlayerController pc = Start(false);
         GameObject[] pos = GameObject.FindGameObjectsWithTag("POS");
         Kill(pc);
-        Assert.Equal(3, Npcs);
+        Assert.Equal(2, Npcs);
         GameObject[] free = pos.Where(p => !p.name.EndsWith("*")).ToArray();
-        Assert.Equal(2, free.Length);
+        Assert.Equal(3, free.Length);
         Host.Run(1.7f);
-        Assert.Equal(4, Npcs);
+        Assert.Equal(3, Npcs);
         Assert.EndsWith("*", free[0].name);
         Assert.Equal(free[0].transform.position, pc.currentMonsterList.Last().transform.position);
     }
@@ -196,6 +196,7 @@ public class SniperTests
         Host.Step(2);
         Assert.Equal(0, pc.firstAmmo_cur);
         Assert.Equal("audio3", AudioPlayController.audioManager.myAudio.lastPlayed.name);
+        Assert.False(GameObject.Find("gunFire").GetComponent<MeshRenderer>().enabled);
         Host.Click(1);
         Assert.Equal(50, pc.firstAmmo_cur);
         Assert.Equal(1, pc.recordNum);

@@ -268,4 +268,15 @@ public class SpaceTests
         Assert.True(Hud.levelOverView.activeSelf);
         Assert.Equal("0", Hud.overScoreLabel.text);
     }
+
+    [Fact]
+    public void FishDeathByDamageStaysALoss()
+    {
+        var p = Start(true);
+        p.Hurt(1000);
+        Host.Run(2);
+        Assert.True(Hud.loseTitle.activeSelf);
+        Assert.False(Hud.winTitle.activeSelf);
+        Assert.Equal(0, Hud.hpBar.fillAmount);
+    }
 }

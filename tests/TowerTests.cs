@@ -89,6 +89,7 @@ public class TowerTests
         Assert.Equal("2/20", Hud.killedLabel.text);
         Assert.Equal(new float[] { 30, 30, 30, 30 }, Wave(m).Select(mv => mv.MonsterHP));
         Assert.Single(Host.Objects, g => g.name == "Boss(Clone)");
+        Assert.Equal(0.5f, m.BossHp.fillAmount);
         Host.Run(7);
         Assert.Equal(40, Wave(m)[7].MonsterHP);
         Assert.Equal(11, Wave(m)[7]._monsterAttack);
@@ -205,7 +206,7 @@ public class TowerTests
     {
         var m = Load(false);
         m.WaveNum = wave;
-        m.JustCreat();
+        for (int i = 0; i < wave; i++) m.JustCreat();
         Assert.Equal(bosses, Host.Objects.Count(g => g.name == "Boss(Clone)"));
     }
 
