@@ -65,10 +65,10 @@ public class Bullet : MonoBehaviour
         }
         if (other.gameObject.tag == "Monster" && id == 3)
         {
-            GameObject fireSprit = Instantiate(FireSputtering, other.gameObject.transform.position, Quaternion.identity) as GameObject;
+            GameObject fireEffect = Instantiate(FireSputtering, other.gameObject.transform.position, Quaternion.identity);
             float hp = Target.GetComponent<Moveing>().MonsterHP - Aggressivity;
             Target.GetComponent<Moveing>().SetMonsterHP(hp);
-            Destroy(fireSprit, 1.5f);
+            Destroy(fireEffect, 1.5f);
             Destroy(gameObject, 1.6f);
 
         }

@@ -180,7 +180,7 @@ public class DefensiveTowerGameManager : MonoBehaviour
 
 		yield return new WaitForSeconds(5);
 
-		MS_GuideCtrl.Instance.StartGuide(On);
+		MS_GuideCtrl.Instance.StartGuide(OnGuideComplete);
 
 		InvokeRepeating("AAAA",3,3);
 	}
@@ -190,7 +190,7 @@ public class DefensiveTowerGameManager : MonoBehaviour
 		TowerShuijin.localRotation = Quaternion.Euler(TowerShuijin.eulerAngles.x, y, TowerShuijin.eulerAngles.z);
 	}
 
-	void On()
+	void OnGuideComplete()
 	{
 	}
 
@@ -223,34 +223,33 @@ public class DefensiveTowerGameManager : MonoBehaviour
 
 			for (int i = 0; i < MonsterCreat.Length; i++)
 			{
-				int v = UnityEngine.Random.Range(0, Monsters.Length);
+				int monsterIndex = UnityEngine.Random.Range(0, Monsters.Length);
 
-				GameObject Gui = Instantiate(Monsters[v], MonsterCreat[i].position, Quaternion.identity) as GameObject;
-				int _switch = Gui.GetComponent<Moveing>().id;
+				GameObject monster = Instantiate(Monsters[monsterIndex], MonsterCreat[i].position, Quaternion.identity);
 
-				MonsterClone.Add(Gui);
-				Gui.transform.SetParent(MonsterCreat[i]);
-				GameObject effShow = Instantiate(MonsterEff[0], MonsterCreat[i].position, Quaternion.identity)as GameObject;
-				effShow.transform.SetParent(Gui.transform);
-                Gui.GetComponent<Moveing>().SetmonsterAttack(9+_monsterDegree);
-				Gui.GetComponent<Moveing>().SetMonsterHP(20+(_monsterDegree * 10));
+				MonsterClone.Add(monster);
+				monster.transform.SetParent(MonsterCreat[i]);
+				GameObject effShow = Instantiate(MonsterEff[0], MonsterCreat[i].position, Quaternion.identity);
+				effShow.transform.SetParent(monster.transform);
+                monster.GetComponent<Moveing>().SetmonsterAttack(9+_monsterDegree);
+				monster.GetComponent<Moveing>().SetMonsterHP(20+(_monsterDegree * 10));
 				
 				Destroy(effShow,2.0f);
 			}
 
 			if (_monsterDegree == WaveNum - 1 && (WaveNum == 2 ||  WaveNum == 10 || WaveNum == 15 || WaveNum == 20))
 			{
-				int v_Boss = UnityEngine.Random.Range(0, BossPostion.Length);
+				int bossPosIndex = UnityEngine.Random.Range(0, BossPostion.Length);
 				//怪物模型的随机
-				int _BossGui = UnityEngine.Random.Range(0, BossMonster.Length);
+				int bossIndex = UnityEngine.Random.Range(0, BossMonster.Length);
 				//第十波、第十五波、第二十波是BOSS波
-				GameObject Gui = Instantiate(BossMonster[_BossGui], BossPostion[v_Boss].position, Quaternion.identity) as GameObject;
-				GameObject effShow = Instantiate(MonsterEff[1], BossPostion[v_Boss].position, Quaternion.identity)as GameObject;
-				effShow.transform.SetParent(Gui.transform);
-				BossHp.fillAmount = Gui.GetComponent<Moveing>().MonsterHP;
-				Gui.GetComponent<Moveing>().SetmonsterAttack(_monsterDegree*10);
-				Gui.GetComponent<Moveing>().SetMonsterHP(300 + (_monsterDegree * 200));
-				m_Boss = Gui.GetComponent<Moveing>();
+				GameObject boss = Instantiate(BossMonster[bossIndex], BossPostion[bossPosIndex].position, Quaternion.identity);
+				GameObject effShow = Instantiate(MonsterEff[1], BossPostion[bossPosIndex].position, Quaternion.identity);
+				effShow.transform.SetParent(boss.transform);
+				BossHp.fillAmount = boss.GetComponent<Moveing>().MonsterHP;
+				boss.GetComponent<Moveing>().SetmonsterAttack(_monsterDegree*10);
+				boss.GetComponent<Moveing>().SetMonsterHP(300 + (_monsterDegree * 200));
+				m_Boss = boss.GetComponent<Moveing>();
 				Destroy(effShow,2.0f);
 			}
 			
@@ -337,7 +336,7 @@ public class DefensiveTowerGameManager : MonoBehaviour
                     print("------------------------------");
                     float hp = hit.collider.gameObject.GetComponent<Moveing>().MonsterHP - 50;
                     hit.collider.gameObject.GetComponent<Moveing>().SetMonsterHP(hp);
-                    GameObject atkGo = Instantiate(Attacked_Eff, hit.point, Quaternion.identity) as GameObject;
+                    GameObject atkGo = Instantiate(Attacked_Eff, hit.point, Quaternion.identity);
                     Destroy(atkGo, 1);
                 }
 
@@ -483,10 +482,10 @@ public class DefensiveTowerGameManager : MonoBehaviour
 		}
 
 
-		GameObject showelectriceff = Instantiate(MonsterEff[2], ShowElectricTower.transform.position, Quaternion.identity) as GameObject;
+		GameObject showElectricEff = Instantiate(MonsterEff[2], ShowElectricTower.transform.position, Quaternion.identity);
 		IsElectricOpen = true;
 		ShowElectricTower.SetActive(true);
-		Destroy(showelectriceff, 2);
+		Destroy(showElectricEff, 2);
 		Invoke("CloseElectricTower", 10f);
 
 	}
@@ -513,11 +512,11 @@ public class DefensiveTowerGameManager : MonoBehaviour
 		}
 
 
-		GameObject showFireeff = Instantiate(MonsterEff[3], ShowFireTower.transform.position, Quaternion.identity) as GameObject;
+		GameObject showFireEff = Instantiate(MonsterEff[3], ShowFireTower.transform.position, Quaternion.identity);
 
 		IsFireOpen = true;
 		ShowFireTower.SetActive(true);
-		Destroy(showFireeff, 2);
+		Destroy(showFireEff, 2);
 		Invoke("CloseFireTower", 10f);
 
 	}
@@ -537,10 +536,10 @@ public class DefensiveTowerGameManager : MonoBehaviour
 	public void BowTower()
 	{
 
-		GameObject showarroweff = Instantiate(MonsterEff[3], ShowArrowTower.transform.position, Quaternion.identity) as GameObject;
+		GameObject showArrowEff = Instantiate(MonsterEff[3], ShowArrowTower.transform.position, Quaternion.identity);
 		IsBowOpen = true;
 		ShowArrowTower.SetActive(true);
-		Destroy(showarroweff, 2);
+		Destroy(showArrowEff, 2);
 		Invoke("CloseArrowTower", 10f);
 
 	}
@@ -626,7 +625,7 @@ public class DefensiveTowerGameManager : MonoBehaviour
 	{
 		while (Chuizi.activeSelf)
 		{
-			us._audio.PlayOneShot(us._audioList[16]);
+			_audio.PlayOneShot(_audioList[16]);
 			yield return new WaitForSeconds(0.5f);
 		}
 	}

@@ -66,9 +66,9 @@ public class Moveing : MonoBehaviour
 		this._monsterAttack = _monsterAttack;
 	}
 
-	public void SetMonsterPos(Transform Monsterpostion)
+	public void SetMonsterPos(Transform target)
 	{
-		this.target = Monsterpostion;
+		this.target = target;
 	}
 
 	// Use this for initialization
@@ -194,8 +194,8 @@ public class Moveing : MonoBehaviour
 				{
 					_MonsterPos.enabled = false;
 					gameObject.AddComponent<UnityEngine.AI.NavMeshObstacle>();
-					Vector3 GUILOOk = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
-					gameObject.transform.LookAt(GUILOOk);
+					Vector3 lookPos = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
+					gameObject.transform.LookAt(lookPos);
 					ShortMonster.SetBool("Idle", true);
 					RemoteAttack = true;
 				}
@@ -206,8 +206,8 @@ public class Moveing : MonoBehaviour
 				{
 					_MonsterPos.enabled = false;
 					gameObject.AddComponent<UnityEngine.AI.NavMeshObstacle>();
-					Vector3 GUILOOk = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
-					gameObject.transform.LookAt(GUILOOk);
+					Vector3 lookPos = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
+					gameObject.transform.LookAt(lookPos);
 					ShortMonster.SetBool("Idle", true);
 					ShortAttack = true;
 				}
@@ -217,8 +217,8 @@ public class Moveing : MonoBehaviour
 				{
 					_MonsterPos.enabled = false;
 					gameObject.AddComponent<UnityEngine.AI.NavMeshObstacle>();
-					Vector3 GUILOOk = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
-					gameObject.transform.LookAt(GUILOOk);
+					Vector3 lookPos = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
+					gameObject.transform.LookAt(lookPos);
 					ShortMonster.SetBool("Idle", true);
 					ShortAttack1 = true;
 				}
@@ -229,8 +229,8 @@ public class Moveing : MonoBehaviour
 
 					_MonsterPos.enabled = false;
 					gameObject.AddComponent<UnityEngine.AI.NavMeshObstacle>();
-					Vector3 GUILOOk = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
-					gameObject.transform.LookAt(GUILOOk);
+					Vector3 lookPos = new Vector3(DefensiveTowerGameManager.us._ExitPos.position.x, transform.position.y, DefensiveTowerGameManager.us._ExitPos.position.z);
+					gameObject.transform.LookAt(lookPos);
 					ShortMonster.SetBool("Idle", true);
 					BigBossAttack = true;
 				}
@@ -247,12 +247,12 @@ public class Moveing : MonoBehaviour
 
 	public void LongAttack()
 	{
-		GameObject Butlet = Instantiate(AttackPrefab, AttakPos.position, AttakPos.rotation) as GameObject;
-		Butlet.GetComponent<Bullet>().SetTarget(DefensiveTowerGameManager.us._ExitPos);
+		GameObject bullet = Instantiate(AttackPrefab, AttakPos.position, AttakPos.rotation);
+		bullet.GetComponent<Bullet>().SetTarget(DefensiveTowerGameManager.us._ExitPos);
 
-		GameObject effShow = Instantiate(effAim, DefensiveTowerGameManager.us._ExitPos.position, Quaternion.identity)as GameObject;
+		GameObject effShow = Instantiate(effAim, DefensiveTowerGameManager.us._ExitPos.position, Quaternion.identity);
 		effShow.transform.SetParent(DefensiveTowerGameManager.us._ExitPos);
-		Butlet.transform.SetParent(DefensiveTowerGameManager.us._ExitPos);
+		bullet.transform.SetParent(DefensiveTowerGameManager.us._ExitPos);
 		print("sdasdsa");
 		Destroy(effShow,2.0f);
 

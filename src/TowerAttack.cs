@@ -24,7 +24,7 @@ public class TowerAttack : MonoBehaviour
             return;
         }
         timer = 0;
-        GameObject go = Instantiate(BulletPrefab, FirePos.position, FirePos.rotation) as GameObject;
+        GameObject go = Instantiate(BulletPrefab, FirePos.position, FirePos.rotation);
         Bullet bullet = go.GetComponent<Bullet>();
         bullet.SetTarget(targets[0].transform);
     }
