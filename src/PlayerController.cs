@@ -87,7 +87,6 @@ public class PlayerController : MonoBehaviour
         PlayerController.m_PlayerController = this;
         hitHpShow1 = GameObject.Find("hpDemage1").GetComponent<TweenAlpha>();
         hitHpShow = GameObject.Find("hpDemage").GetComponent<TweenAlpha>();
-        UIRoot uiroot = this.GetComponent<UIRoot>();
         startTime = Time.time;
         duration = 0.5f;
         fromValue = mainCamera.fieldOfView;
@@ -118,12 +117,12 @@ public class PlayerController : MonoBehaviour
         UISceneCommonView.m_UISceneCommonView.AddHPSkill_Init(30f);
         UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_Init(ChangeGunCDTime);
         UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_BeginCD();
-        MS_GuideCtrl.Instance.StartGuide(On);
+        MS_GuideCtrl.Instance.StartGuide(OnGuideComplete);
 
         UISceneCommonView.m_UISceneCommonView.KilledCount_SetGoalKillCount(shootCount);
     }
 
-    void On()
+    void OnGuideComplete()
     {
 
     }
@@ -358,9 +357,9 @@ public class PlayerController : MonoBehaviour
             for (int i = 0; i < currentMonsterList.Count; i++)
             {
                 currentMonsterList[i].GetShot1();
-                JJEnemyController temp = currentMonsterList[i];
+                JJEnemyController enemy = currentMonsterList[i];
 
-                temp.pos.name = temp.pos.name.Replace("*", string.Empty);
+                enemy.pos.name = enemy.pos.name.Replace("*", string.Empty);
             }
 
             currentMonsterList.Clear();
@@ -385,8 +384,8 @@ public class PlayerController : MonoBehaviour
             for (int i = 0; i < currentMonsterList.Count; i++)
             {
                 currentMonsterList[i].GetShot1();
-                JJEnemyController temp = currentMonsterList[i];
-                temp.pos.name = temp.pos.name.Replace("*", string.Empty);
+                JJEnemyController enemy = currentMonsterList[i];
+                enemy.pos.name = enemy.pos.name.Replace("*", string.Empty);
             }
 
             currentMonsterList.Clear();
@@ -411,8 +410,8 @@ public class PlayerController : MonoBehaviour
             for (int i = 0; i < currentMonsterList.Count; i++)
             {
                 currentMonsterList[i].GetShot1();
-                JJEnemyController temp = currentMonsterList[i];
-                temp.pos.name = temp.pos.name.Replace("*", string.Empty);
+                JJEnemyController enemy = currentMonsterList[i];
+                enemy.pos.name = enemy.pos.name.Replace("*", string.Empty);
             }
 
             currentMonsterList.Clear();
@@ -437,16 +436,16 @@ public class PlayerController : MonoBehaviour
         if (pos != null && targetCreatMonsterNum_cur < targetCreatMonsterNum_max)
         {
             pos.name = pos.name + "*";
-            GameObject enemy = Instantiate(jjEnemy[UnityEngine.Random.Range(0, jjEnemy.Length)], pos.transform.position, Quaternion.identity) as GameObject;
-            JJEnemyController jjenemycontroller = enemy.GetComponent<JJEnemyController>();
+            GameObject enemy = Instantiate(jjEnemy[UnityEngine.Random.Range(0, jjEnemy.Length)], pos.transform.position, Quaternion.identity);
+            JJEnemyController enemyController = enemy.GetComponent<JJEnemyController>();
             if (isWOW)
             {
-                jjenemycontroller.blood = 200;
+                enemyController.blood = 200;
             }
 
-            currentMonsterList.Add(jjenemycontroller);
-            jjenemycontroller.player = this;
-            jjenemycontroller.pos = pos;
+            currentMonsterList.Add(enemyController);
+            enemyController.player = this;
+            enemyController.pos = pos;
             targetCreatMonsterNum_cur++;
 
         }
@@ -483,7 +482,7 @@ public class PlayerController : MonoBehaviour
             Invoke("Jump", 2f);
         }
 
-        if (isWOW && killNum == (45f))
+        if (isWOW && killNum == 45)
         {
 
             targetCreatMonsterNum_max = 15;
@@ -537,14 +536,14 @@ public class PlayerController : MonoBehaviour
 
         Vector3 screenPos = uCamera.WorldToScreenPoint(zx.transform.position);
         screenPos.z = 1f;
-        Ray ray49 = Camera.main.ScreenPointToRay(screenPos);
+        Ray ray = Camera.main.ScreenPointToRay(screenPos);
 
         RaycastHit hit;
-        if (Physics.Raycast(ray49, out hit, 10000f))
+        if (Physics.Raycast(ray, out hit, 10000f))
         {
             if (hit.collider.CompareTag("NPC"))
             {
-                JJBulletPlayer bullet = Instantiate(jjBullet, shootpos.position, Quaternion.identity) as JJBulletPlayer;
+                JJBulletPlayer bullet = Instantiate(jjBullet, shootpos.position, Quaternion.identity);
                 bullet.transform.LookAt(hit.point);
                 bullet.Init(hit.point);
             }
@@ -552,7 +551,7 @@ public class PlayerController : MonoBehaviour
             {
 
                 JJBulletPlayer bullet =
-                    Instantiate(jjBullet, shootpos.position, Quaternion.identity) as JJBulletPlayer;
+                    Instantiate(jjBullet, shootpos.position, Quaternion.identity);
                 bullet.transform.LookAt(hit.point);
                 bullet.Init(hit.point);
             }
@@ -575,9 +574,9 @@ public class PlayerController : MonoBehaviour
             AudioPlayController.audioManager.PlayAudio(1);
             Vector3 screenPos = uCamera.WorldToScreenPoint(zx.transform.position);
             screenPos.z = 1f;
-            Ray ray49 = Camera.main.ScreenPointToRay(screenPos);
+            Ray ray = Camera.main.ScreenPointToRay(screenPos);
             RaycastHit hit;
-            if (Physics.Raycast(ray49, out hit, 10000f))
+            if (Physics.Raycast(ray, out hit, 10000f))
             {
                 if (hit.collider.CompareTag("NPC"))
                 {
@@ -596,8 +595,7 @@ public class PlayerController : MonoBehaviour
                 }
                 else if (hit.collider.CompareTag("Box"))
                 {
-                    var go = hit.collider.gameObject;
-                    BoxGetShooted(go, hit.point);
+                    BoxGetShooted(hit.collider.gameObject, hit.point);
                 }
             }
             StartCoroutine(ShootFire());
@@ -610,19 +608,19 @@ public class PlayerController : MonoBehaviour
 
     void BoxGetShooted(GameObject box, Vector3 hitPoint)
     {
-        Rigidbody rigdRoot = box.GetComponent<Rigidbody>();
+        Rigidbody rootRigidbody = box.GetComponent<Rigidbody>();
         if (box.name.Contains("4"))
         {
-            Rigidbody[] rigds = box.GetComponentsInChildren<Rigidbody>();
+            Rigidbody[] rigidbodies = box.GetComponentsInChildren<Rigidbody>();
 
             Vector3 dir = Vector3.up;
-            if (rigdRoot != null)
+            if (rootRigidbody != null)
             {
-                rigdRoot.isKinematic = false;
-                rigdRoot.AddExplosionForce(180, box.transform.position, 180);
+                rootRigidbody.isKinematic = false;
+                rootRigidbody.AddExplosionForce(180, box.transform.position, 180);
             }
 
-            foreach (Rigidbody r in rigds)
+            foreach (Rigidbody r in rigidbodies)
             {
                 Debug.Log("刚体");
                 var coll = r.gameObject.GetComponent<BoxCollider>();
@@ -651,11 +649,10 @@ public class PlayerController : MonoBehaviour
                 no = int.Parse(box.name.Substring("Box".Length));
                 no++;
             }
-            string tname = "Box" + no;
-            box.name = tname;
+            box.name = "Box" + no;
 
             
-            rigdRoot.AddForce(transform.forward * 180);
+            rootRigidbody.AddForce(transform.forward * 180);
             Instantiate(hitMonsterEffcetGround, hitPoint, Quaternion.identity);
 
         }
@@ -680,10 +677,10 @@ public class PlayerController : MonoBehaviour
 
         Vector3 screenPos = uCamera.WorldToScreenPoint(sight.transform.position);
         screenPos.z = 1f;
-        Ray ray49 = Camera.main.ScreenPointToRay(screenPos);
+        Ray ray = Camera.main.ScreenPointToRay(screenPos);
 
         RaycastHit hit;
-        if (Physics.Raycast(ray49, out hit, 10000f))
+        if (Physics.Raycast(ray, out hit, 10000f))
         {
             if (hit.collider.CompareTag("NPC"))
             {
@@ -824,8 +821,7 @@ public class PlayerController : MonoBehaviour
         {
             skillIcon.sprite = iconImage[1];
             isSecondGun = false;
-            int n = isWOW ? 1 : 1;
-            MsZXController.zxController.ChangeGun(n);
+            MsZXController.zxController.ChangeGun(1);
 			gun_type = GUN_TYPE.biggun;
             demage = isWOW ? 200 : 500;
         }
@@ -833,8 +829,7 @@ public class PlayerController : MonoBehaviour
         {
             skillIcon.sprite = iconImage[0];
             ChangeGunCDTimer = 0;
-            int n = isWOW ? 0 : 0;
-            MsZXController.zxController.ChangeGun(n);
+            MsZXController.zxController.ChangeGun(0);
             gun_type = GUN_TYPE.smallgun;
             demage = isWOW ? 50 : 500;
         }
@@ -846,17 +841,17 @@ public class PlayerController : MonoBehaviour
     {
         if (gun_type == GUN_TYPE.smallgun)
         {
-            UISceneCommonView.m_UISceneCommonView.BulletCount_Update((float)firstAmmo_cur / (float)firstAmmo_max);
+            UISceneCommonView.m_UISceneCommonView.BulletCount_Update((float)firstAmmo_cur / firstAmmo_max);
         }
         else
         {
-            UISceneCommonView.m_UISceneCommonView.BulletCount_Update((float)secondAmmo_cur / (float)secondAmmo_max);
+            UISceneCommonView.m_UISceneCommonView.BulletCount_Update((float)secondAmmo_cur / secondAmmo_max);
         }
     }
  
     void UpdateHP()
     {
-        UISceneCommonView.m_UISceneCommonView.HPBar_Update((float)curHP/(float)1000);
+        UISceneCommonView.m_UISceneCommonView.HPBar_Update(curHP / 1000f);
     }
 
     void Death()
@@ -906,8 +901,8 @@ public class PlayerController : MonoBehaviour
             iTween.ShakePosition(Camera.main.gameObject, Vector3.up, 1f);
         }
            
-        int i = UnityEngine.Random.Range(0, breakTexList.Length);
-        hitHpShow1.GetComponent<UITexture>().mainTexture = breakTexList[i];
+        int texIndex = UnityEngine.Random.Range(0, breakTexList.Length);
+        hitHpShow1.GetComponent<UITexture>().mainTexture = breakTexList[texIndex];
         hitHpShow1.ResetToBeginning();
         hitHpShow1.enabled = true;
         hitHpShow.ResetToBeginning();
