@@ -109,8 +109,8 @@ public class SYLANIX_NPCCtrl : MonoBehaviour
             }
             else
             {
-                Vector3 pos1 = new Vector3(playerTrans.position.x, transform.position.y, playerTrans.position.z);
-                iTween.LookUpdate(gameObject, pos1, 5f);
+                Vector3 lookPos = new Vector3(playerTrans.position.x, transform.position.y, playerTrans.position.z);
+                iTween.LookUpdate(gameObject, lookPos, 5f);
 
                 if (Time.time > nextAttackTime)
                 {
@@ -206,12 +206,12 @@ public class SYLANIX_NPCCtrl : MonoBehaviour
         AudioPlayController.audioManager.PlayAudio(31);
     }
 
-    Vector3 GetRandomPos(Vector3 targerPos, float distance, bool isSemicicle = false, Vector3 currPos = default(Vector3))
+    Vector3 GetRandomPos(Vector3 centerPos, float distance, bool isSemicircle = false, Vector3 currPos = default(Vector3))
     {
         Vector3 randomDir;
-        if (isSemicicle)
+        if (isSemicircle)
         {
-            randomDir = currPos - targerPos;
+            randomDir = currPos - centerPos;
             randomDir.y = 0;
             randomDir = randomDir.normalized;
 
@@ -228,6 +228,6 @@ public class SYLANIX_NPCCtrl : MonoBehaviour
         }
 
         Vector3 randomPos = randomDir * distance * Random.Range(0.8f, 1f);
-        return targerPos + randomPos;
+        return centerPos + randomPos;
     }
 }

@@ -12,13 +12,13 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
     public enum GUN_TYPE { smallgun, biggun }
     public GUN_TYPE gun_type;
 
-    //zhunxing
+    //准星
     public Transform CrossPoint;
     public Transform zxUI;
 
     private Transform target;
-    private Vector3 pos;
-    private Vector3 pos1;
+    private Vector3 screenPos;
+    private Vector3 uiPos;
     private Camera uCamera;
 
     //发射子弹的引用
@@ -42,9 +42,9 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
     //切换枪花费的时间
     private const float ChangeGunCDTime = 8f;
 
-    private const float scecondGunDurationTime = 5f;
+    private const float secondGunDurationTime = 5f;
 
-    private float scecondGunEndTime;
+    private float secondGunEndTime;
 
     public int curHP = 1000;
     public int maxHP = 1000;
@@ -68,7 +68,7 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
 
     private Coroutine shootLineCor;
 
-    private Coroutine shootFireCor2;
+    private Coroutine secondGunFireCor;
 
     private NavMeshAgent navMeshAgent;
 
@@ -119,12 +119,12 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
     {
         MoveOnUpdate();
 
-        pos = Camera.main.WorldToScreenPoint(CrossPoint.position);
-        pos1 = uCamera.ScreenToWorldPoint(pos);
-        pos1.z = 0;
-        zxUI.position = pos1;
+        screenPos = Camera.main.WorldToScreenPoint(CrossPoint.position);
+        uiPos = uCamera.ScreenToWorldPoint(screenPos);
+        uiPos.z = 0;
+        zxUI.position = uiPos;
 
-        if (gun_type== GUN_TYPE.biggun && Time.time > scecondGunEndTime)
+        if (gun_type== GUN_TYPE.biggun && Time.time > secondGunEndTime)
         {
             ChangeGun(true);
         }
@@ -204,8 +204,8 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
         curHP -= _demage;
         UpdateHP();
 
-        int a = UnityEngine.Random.Range(0, 10);
-        if (a > 7 && !SYLANIX_SceneCtrl.Instance.IsMoving)
+        int num = UnityEngine.Random.Range(0, 10);
+        if (num > 7 && !SYLANIX_SceneCtrl.Instance.IsMoving)
         {
             AudioPlayController.audioManager.PlayAudio(0);
             iTween.ShakePosition(Camera.main.gameObject, new Vector3(0, 0.3f, 0), 1);
@@ -306,12 +306,12 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
         }
         else
         {
-            if (shootFireCor2 != null)
+            if (secondGunFireCor != null)
             {
-                StopCoroutine(shootFireCor2);
-                shootFireCor2 = null;
+                StopCoroutine(secondGunFireCor);
+                secondGunFireCor = null;
             }
-            shootFireCor2 = StartCoroutine(ShootFire2());
+            secondGunFireCor = StartCoroutine(SecondGunFire());
         }
 
         if (shootLineCor != null)
@@ -354,9 +354,9 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
     }
 
     //换枪
-    public void ChangeGun(bool ignorCD = false)
+    public void ChangeGun(bool ignoreCD = false)
     {
-        if(!ignorCD)
+        if(!ignoreCD)
         {
             if (!UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_BeginCD()) return;
         }
@@ -368,7 +368,7 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
             gun_type = GUN_TYPE.biggun;
             attackTimeInterval = 0.2f;
             demage = 50;
-            scecondGunEndTime = Time.time + scecondGunDurationTime;
+            secondGunEndTime = Time.time + secondGunDurationTime;
         }
         else //换小枪
         {
@@ -412,11 +412,11 @@ public class SYLANIX_PlayerCtrl : MonoBehaviour
         shootLineCor = null;
     }
 
-    IEnumerator ShootFire2()
+    IEnumerator SecondGunFire()
     {
         scecondGunFire.SetActive(true);
         yield return new WaitForSeconds(0.2f);
         scecondGunFire.SetActive(false);
-        shootFireCor2 = null;
+        secondGunFireCor = null;
     }
 }

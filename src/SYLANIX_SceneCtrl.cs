@@ -29,7 +29,7 @@ public class SYLANIX_SceneCtrl : MonoBehaviour
 
     private int currRegionIndex;
 
-    private const float spawnInterValTime = 1f;
+    private const float spawnIntervalTime = 1f;
     private float nextSpawnTime;
 
     private bool isSpawn;
@@ -86,14 +86,14 @@ public class SYLANIX_SceneCtrl : MonoBehaviour
         //出生间隔
         if (isSpawn && currMonsterCount < allRegion[currRegionIndex].MaxNPCCount && currRegionSpawnedCount < allRegion[currRegionIndex].GoalKillCount && Time.time > nextSpawnTime)
         {
-            int index0 = UnityEngine.Random.Range(0, monsterPrefList.Length);
-            int index1 = UnityEngine.Random.Range(0, allRegion[currRegionIndex].NPCBornPoints.Length);
+            int prefabIndex = UnityEngine.Random.Range(0, monsterPrefList.Length);
+            int pointIndex = UnityEngine.Random.Range(0, allRegion[currRegionIndex].NPCBornPoints.Length);
 
-            GameObject.Instantiate(monsterPrefList[index0], allRegion[currRegionIndex].NPCBornPoints[index1].position, Quaternion.identity);
+            GameObject.Instantiate(monsterPrefList[prefabIndex], allRegion[currRegionIndex].NPCBornPoints[pointIndex].position, Quaternion.identity);
             currMonsterCount++;
             currRegionSpawnedCount++;
 
-            nextSpawnTime = Time.time + spawnInterValTime;
+            nextSpawnTime = Time.time + spawnIntervalTime;
         }
     }
 
