@@ -10,7 +10,7 @@ public class MS_Bucket : MonoBehaviour
 
     public void Explode()
     {
-        GameObject go = GameObject.Instantiate(explodePrefab, transform.position, Quaternion.identity);
+        GameObject.Instantiate(explodePrefab, transform.position, Quaternion.identity);
         AudioPlayController.audioManager.PlayAudio(12);
 
         Collider[] cols = Physics.OverlapSphere(transform.position, radius);

@@ -27,7 +27,7 @@ public class MsCreatMonster : MonoBehaviour {
     public bool IsMoving { get; private set; }  // 角色是否正在跨关卡移动
     private bool isMoveAllPoint = false;        // 是否完成跨关卡移动（角色在全部关卡间移动）
 
-    private const float spawnInterValTime = 1f; // 刷新怪物时间间隔
+    private const float spawnIntervalTime = 1f; // 刷新怪物时间间隔
     private float nextSpawnTime;                // 下一次刷新怪物时间（冷却时间）
     private bool isSpawn = false;               // 是否刷新怪物
 
@@ -153,17 +153,17 @@ public class MsCreatMonster : MonoBehaviour {
             currMonsterCount < allRegion[currRegionIndex].MaxNPCCount &&
             currRegionSpawnedCount < allRegion[currRegionIndex].GoalKillCount)
         {
-            isTimeToSpawn = (Time.time > nextSpawnTime);
+            isTimeToSpawn = Time.time > nextSpawnTime;
         }
 
         if (isTimeToSpawn == false) return;
 
         int idx = UnityEngine.Random.Range(0, monsterPrefList.Length);
         int posIdx = UnityEngine.Random.Range(0, allRegion[currRegionIndex].NPCBornPoints.Length);
-        MsMonster monBoss = Instantiate(monsterPrefList[idx], allRegion[currRegionIndex].NPCBornPoints[posIdx].position, Quaternion.identity);
+        Instantiate(monsterPrefList[idx], allRegion[currRegionIndex].NPCBornPoints[posIdx].position, Quaternion.identity);
         currMonsterCount++;
         currRegionSpawnedCount++;
-        nextSpawnTime = Time.time+spawnInterValTime; // 冷却时间
+        nextSpawnTime = Time.time+spawnIntervalTime; // 冷却时间
     }
 
     /// <summary>

@@ -15,8 +15,8 @@ public class MsManager : MonoBehaviour {
     public Transform CrossPoint;
     public Transform myUIPoint;
     Transform target;
-    Vector3 pos;
-    Vector3 pos1;
+    Vector3 screenPos;
+    Vector3 uiPos;
     public int curHP = 1000;
     public int maxHP = 1000;
 
@@ -103,10 +103,10 @@ public class MsManager : MonoBehaviour {
         MoveOnUpdate();
         // Projects the 3D crosshair to screen, then into the UI camera's world space. z is
         // flattened to keep the marker on the UI plane.
-        pos = Camera.main.WorldToScreenPoint(CrossPoint.position);
-        pos1 = uCamera.ScreenToWorldPoint(pos);
-        pos1.z = 0;
-        myUIPoint.position = pos1;
+        screenPos = Camera.main.WorldToScreenPoint(CrossPoint.position);
+        uiPos = uCamera.ScreenToWorldPoint(screenPos);
+        uiPos.z = 0;
+        myUIPoint.position = uiPos;
         // Big-gun time is limited. After ChangeGunCDTime + 1 s (9 s by default) ChangeGun is
         // called to return to the small gun.
         if (gun_type == GUN_TYPE.biggun && !isSecondGun)
@@ -343,9 +343,9 @@ public class MsManager : MonoBehaviour {
         MsZXController.zxController.PlayAnim();
         // The aim ray passes through the UI marker's screen position, so the shot lines up with
         // the drawn crosshair.
-        Vector3 p2 = uCamera.WorldToScreenPoint(myUIPoint.position);
-        p2.z = 1;
-        Ray aim = Camera.main.ScreenPointToRay(p2);
+        Vector3 aimScreenPos = uCamera.WorldToScreenPoint(myUIPoint.position);
+        aimScreenPos.z = 1;
+        Ray aim = Camera.main.ScreenPointToRay(aimScreenPos);
         RaycastHit hit;
         // Only layers in layerList are hit, up to 10000 units away; the tag then picks the
         // reaction.
@@ -362,8 +362,8 @@ public class MsManager : MonoBehaviour {
             }
             else if (hit.collider.CompareTag("Bucket"))
             {
-                MS_Bucket mSBcuket = hit.collider.GetComponent<MS_Bucket>();
-                mSBcuket.Explode();
+                MS_Bucket bucket = hit.collider.GetComponent<MS_Bucket>();
+                bucket.Explode();
             }
         }
         

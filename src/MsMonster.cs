@@ -41,7 +41,7 @@ public class MsMonster : MonoBehaviour
         myHitpoint = GetComponentInChildren<MsMonsterHitpoint>();
         anim = GetComponent<Animator>();
         // A scene object named mine must exist, or reading .transform on null throws.
-        myTarget = (GameObject.Find("mine")).transform;
+        myTarget = GameObject.Find("mine").transform;
         navMeshAgent.SetDestination(myTarget.position);
         UISceneCommonView.m_UISceneCommonView.Radar_AddEnemy(transform);
     }
