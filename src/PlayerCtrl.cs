@@ -26,7 +26,7 @@ public class PlayerCtrl : MonoBehaviour
     private float nextCountDownTime = 0;
 
     private float gameTimeLimit = 180;
-    private float countDownInverval = 1;
+    private float countDownInterval = 1;
     //剩余时间
     private float m_PrevTimeRemain = 0;
     #endregion
@@ -51,14 +51,14 @@ public class PlayerCtrl : MonoBehaviour
     private Weapon[] hasWeapons;
 
     //战机切换武器的时间
-    private const float TK_SwicthGunCD = 10;
+    private const float TK_SwitchGunCD = 10;
 
     //第二把武器的持续时间
-    private float sceondGunBeginTime;
-    private float sceondGunDuration = 5;
+    private float secondGunBeginTime;
+    private float secondGunDuration = 5;
 
     //单人版加血和2倍持续时间
-    private const float Fish_SwicthGunCD = 20;
+    private const float Fish_SwitchGunCD = 20;
     private const float Fish_AddHPCD = 60;
 
     private TweenAlpha hitHpShow;
@@ -88,7 +88,7 @@ public class PlayerCtrl : MonoBehaviour
                     hasWeapons[1] = new Weapon(2, 100, 2, 60, bulletFollowPrefab, false);
 
                     UISceneCommonView.m_UISceneCommonView.AddHPSkill_Init(TK_ShieldCD);
-                    UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_Init(TK_SwicthGunCD);
+                    UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_Init(TK_SwitchGunCD);
                     TkswzSceneCtrl.Instance.OnChangeLevel += OnOnChangeLevel;
                     break;
                 }
@@ -98,7 +98,7 @@ public class PlayerCtrl : MonoBehaviour
                     hasWeapons[0] = new Weapon(1, 30, 5, 50, bulletPrefab, true);
 
                     UISceneCommonView.m_UISceneCommonView.AddHPSkill_Init(Fish_AddHPCD);
-                    UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_Init(Fish_SwicthGunCD);//切换大绝招
+                    UISceneCommonView.m_UISceneCommonView.SwitchGunSkill_Init(Fish_SwitchGunCD);//切换大绝招
 
                     InvokeRepeating("PlayerBubbleAudio", 0, 10);
                     m_PrevTimeRemain = gameTimeLimit;//初始化剩余时间
@@ -118,13 +118,13 @@ public class PlayerCtrl : MonoBehaviour
         worldPos.z = 0;
         myUIPoint.position = worldPos;
 
-        if (currWeaponIndex == 1 && Time.time > sceondGunBeginTime + sceondGunDuration)
+        if (currWeaponIndex == 1 && Time.time > secondGunBeginTime + secondGunDuration)
         {
             SwitchGunByIndex(0, true);
         }
 
         //游戏时间减少hp
-        if ((TkswzSceneCtrl.Instance.scene_type == Scene_TYPE.fish) && !TkswzSceneCtrl.Instance.isGameOver && Time.time > nextCountDownTime)
+        if (TkswzSceneCtrl.Instance.scene_type == Scene_TYPE.fish && !TkswzSceneCtrl.Instance.isGameOver && Time.time > nextCountDownTime)
         {
             float remainTime = gameTimeLimit - TkswzSceneCtrl.Instance.GameTime;
             currHP -= (int)(m_PrevTimeRemain / gameTimeLimit * maxHP) - (int)(remainTime / gameTimeLimit * maxHP);
@@ -137,7 +137,7 @@ public class PlayerCtrl : MonoBehaviour
                 TkswzSceneCtrl.Instance.isGameOver = true;//游戏结束
                 UISceneCommonView.m_UISceneCommonView.LevelOverView_Show(true, TkswzSceneCtrl.Instance.Score);
             }
-            nextCountDownTime = Time.time + countDownInverval;
+            nextCountDownTime = Time.time + countDownInterval;
         }
         if (Input.GetMouseButton(0))
         {
@@ -167,11 +167,11 @@ public class PlayerCtrl : MonoBehaviour
         ReciveBluetooth.Instance.Hit();
         AudioPlayController.audioManager.PlayAudio(22);
         //NGUI受伤显示
-        int demageR = UnityEngine.Random.Range(0, 10);
-        if (demageR > 7)
+        int num = UnityEngine.Random.Range(0, 10);
+        if (num > 7)
         {
-            int v = UnityEngine.Random.Range(0, breakTexList.Length);
-            hitHpShow1.GetComponent<UITexture>().mainTexture = breakTexList[v];
+            int texIndex = UnityEngine.Random.Range(0, breakTexList.Length);
+            hitHpShow1.GetComponent<UITexture>().mainTexture = breakTexList[texIndex];
             hitHpShow1.ResetToBeginning();
             hitHpShow1.enabled = true;
             AudioPlayController.audioManager.PlayAudio(0);
@@ -270,7 +270,7 @@ public class PlayerCtrl : MonoBehaviour
         msZX.ChangeGun(index);
         if (index == 1)
         {
-            sceondGunBeginTime = Time.time;
+            secondGunBeginTime = Time.time;
             hasWeapons[index].Cock();
         }
         hasWeapons[index].Active();

@@ -238,7 +238,7 @@ public class TkswzSceneCtrl : MonoBehaviour
                     //加载下一关
                     isSpawn = false;
 
-                    switch (Instance.scene_type)
+                    switch (scene_type)
                     {
                         case Scene_TYPE.fish:
                             StartCoroutine(StartTransition_Fish(() => {
@@ -277,8 +277,8 @@ public class TkswzSceneCtrl : MonoBehaviour
         GyroController gyroController = arCameraTrans.GetComponent<GyroController>();
         gyroController.enabled = false;//屏蔽陀螺仪控制
 
-        GameObject blackeHole = Instantiate(BlackHoldePrefab, Camera.main.transform.position + Camera.main.transform.forward.normalized * 300, arCameraTrans.rotation);
-        blackeHole.transform.Find("c").GetComponent<MeshRenderer>().material.mainTexture = skyboxTextures[currLevelIndex];
+        GameObject blackHole = Instantiate(BlackHoldePrefab, Camera.main.transform.position + Camera.main.transform.forward.normalized * 300, arCameraTrans.rotation);
+        blackHole.transform.Find("c").GetComponent<MeshRenderer>().material.mainTexture = skyboxTextures[currLevelIndex];
 
         //播放开始过场动画的声音
         AudioPlayController.audioManager.PlayAudio(23);
@@ -290,7 +290,7 @@ public class TkswzSceneCtrl : MonoBehaviour
         for (int i = 0; i < npcCount; i++)
         {
             NpcCtrl npcCtrl = npcList[i].GetComponent<NpcCtrl>();
-            npcCtrl.MoveToPoint(blackeHole.transform.position + blackeHole.transform.forward.normalized * 50, () => {
+            npcCtrl.MoveToPoint(blackHole.transform.position + blackHole.transform.forward.normalized * 50, () => {
                 reachCount++;
                 UISceneCommonView.m_UISceneCommonView.Radar_RemoveEnemy(npcCtrl.transform);
                 npcList.Remove(npcCtrl.transform);
@@ -322,7 +322,7 @@ public class TkswzSceneCtrl : MonoBehaviour
         }, 0, 350, 5).SetEase(UIAnimationCurve).OnComplete(() =>
         {
             cameraMotionBlur.enabled = false;
-            Destroy(blackeHole);
+            Destroy(blackHole);
         //把现实背景的摄像机重置
         Camera.main.transform.localPosition = Vector3.zero;
 
